@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class ActorPlayer : ActorBase
+public class ActorPlayer : ActorBase, WaterListener
 {
     public static string		PLAYER_GAME_OBJECT = "Player";
     public static int 		NUM_ACTION_LINKS = 10;
@@ -171,6 +171,7 @@ public class ActorPlayer : ActorBase
         stateMgr = StateMgr.instance;
         gameEventMgr = stateMgr.gameEventMgr;
         zoneInfo = stateMgr.getZoneInfo();
+        zoneInfo.AddWaterListener(this);
 
         audioSrc = (AudioSource)gameObject.AddComponent(typeof(AudioSource));
         audioSrc.volume = 0.4f;
@@ -2162,6 +2163,24 @@ public class ActorPlayer : ActorBase
 
     void configureLighting()
     {
+    }
+
+    // The bubbles DeepWater puts on a swimmer rise only while the view is under the surface.
+    public void onCameraUnderwater()
+    {
+        showWaterBubbles(true);
+    }
+
+    public void onCameraAboveWater()
+    {
+        showWaterBubbles(false);
+    }
+
+    void showWaterBubbles(bool show)
+    {
+        GameObject obj = GameUtil.FindFromBaseWildcard(modelMgr.getMountPoint(ModelMgr.MOUNT_ROOT), DeepWater.PS_WATER_BUBBLES);
+        if (obj != null)
+            obj.SetActive(show);
     }
 
     void disableAllLightsExcept(string objName)

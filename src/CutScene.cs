@@ -251,7 +251,7 @@ public class CutSceneEvent
         // zero duration that does nothing when activated.
         if (npc.modelMgr.modelAnimation[animName] != null)
         {
-            npc.modelMgr.modelAnimation[animName].layer = AnimMgr.LAYER_OVERRIDE;
+            npc.modelMgr.modelAnimation[animName].layer = ModelMgr.LAYER_OVERRIDE;
             npc.modelMgr.modelAnimation[animName].wrapMode = WrapMode.Once;
         }
 

@@ -212,6 +212,12 @@ public partial class GuiMgr : MonoBehaviour
 	    r = new RectLL(boundsMin.x, boundsMin.y, boundsMax.x, boundsMax.y);
 	}
 	
+	// The 480x320 layout area, scaled and centred on the screen: its lower left corner and its size.
+	public static void getUniversalRect(out Vector2 pos, out Vector2 size) {
+	    size = getPixelSpacing(new Vector2(480, 320));
+	    pos = getCenteredRectPos(size);
+	}
+	
 	public static void getRect(out RectLL r, int rectType) {
 	    if (rectType == RECT_LARGE_LEFT) {
 	        r = new RectLL(0, 0, getPixelSpacing(480f), SCREEN_HEIGHT); 
@@ -586,6 +592,10 @@ public partial class GuiMgr : MonoBehaviour
 		
 	public GuiElement2D CreateSpriteButton(string groupName, int iconId, Vector2 screenPos, int spriteLayer) {
 	  	return CreateSpriteButton(groupName, iconId, screenPos, null, false, spriteLayer);			
+	}
+	
+	public GuiElement2D CreateSpriteButton(string groupName, Sprite sprite) {
+		return CreateSpriteButton(groupName, sprite, null, false);
 	}
 
 	/// <summary>

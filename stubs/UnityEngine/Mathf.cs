@@ -1,0 +1,37 @@
+// Stand-in for the Unity engine's Mathf (float maths with Unity's semantics).
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = 3.14159274f;
+		public const float Deg2Rad = 0.0174532924f;
+		public const float Rad2Deg = 57.29578f;
+
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int value) { return Math.Abs(value); }
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Tan(float f) { return (float)Math.Tan(f); }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+
+		public static float Clamp(float value, float min, float max)
+		{
+			if (value < min) return min;
+			if (value > max) return max;
+			return value;
+		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			if (value < min) return min;
+			if (value > max) return max;
+			return value;
+		}
+
+		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
+	}
+}
