@@ -47,7 +47,16 @@ public class DataMgr {
 			DataTable dataTable = (DataTable)enu.Value;
 			strm.writeString((string)enu.Key);
 			strm.writeBool(dataTable.persistent);
-			strm.writePropertyTable(dataTable.htData);
+			// A null value (e.g. an unset Persister string) is left out: writePropertyTable would
+			// write its key with no value and misalign the file, and a missing key reads back as
+			// null just the same.
+			Hashtable htValues = new Hashtable();
+			foreach (DictionaryEntry entry in dataTable.htData) {
+				if (entry.Value != null) {
+					htValues[entry.Key] = entry.Value;
+				}
+			}
+			strm.writePropertyTable(htValues);
 		}
 	}
 

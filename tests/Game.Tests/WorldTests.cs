@@ -1,4 +1,3 @@
-using System.Collections;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -7,6 +6,7 @@ using Xunit;
 public class WorldTests : System.IDisposable
 {
 	string oldDataPath = EngineHost.DataPath;
+	string oldResources = EngineHost.ResourcesPath;
 	FileMgr fm;
 
 	// Save files go to <temp>/worldtests/Documents, the iPhone Documents folder beside Game.app.
@@ -19,7 +19,17 @@ public class WorldTests : System.IDisposable
 		fm = new FileMgr();
 	}
 
-	public void Dispose() { EngineHost.DataPath = oldDataPath; }
+	public void Dispose()
+	{
+		EngineHost.DataPath = oldDataPath;
+		EngineHost.ResourcesPath = oldResources;
+	}
+
+	// The repo's Resources folder, wherever the test binaries were built.
+	static string RepoResources([System.Runtime.CompilerServices.CallerFilePath] string here = null)
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Resources"));
+	}
 
 	// Writes the stream to the autosave player file as the game does and opens it again.
 	FileReadStream SaveAndReopen(FileWriteStream fs)
@@ -39,6 +49,7 @@ public class WorldTests : System.IDisposable
 		template.htData["targetZoneName"] = "Old Cave";
 		template.htData["lockLevel"] = 3;
 		template.htData["returnPos"] = new Vector3(1.5f, -2f, 30f);
+		template.htData["s1"] = null;	// an unset Persister string
 		dm.getDataTable("SpawnPointInfo", true).htData["1.0_2.0_3.0"] = "1";
 
 		FileWriteStream fs = fm.getSaveGameStream();
@@ -56,6 +67,7 @@ public class WorldTests : System.IDisposable
 		Assert.Equal("Old Cave", t.getString("targetZoneName", null));
 		Assert.Equal(3, (int)t.htData["lockLevel"]);
 		Assert.Equal(new Vector3(1.5f, -2f, 30f), (Vector3)t.htData["returnPos"]);
+		Assert.Null(t.htData["s1"]);
 		DataTable spawns = back.getDataTable("SpawnPointInfo");
 		Assert.False(spawns.persistent);
 		Assert.Equal("1", spawns.getString("1.0_2.0_3.0", "0"));
@@ -76,7 +88,7 @@ public class WorldTests : System.IDisposable
 		DataMgr dm = new DataMgr();
 		dm.getDataTable("stale", true);
 		dm.loadFromStream(rs);
-		Assert.Equal(0, dm.htDataTable.Count);
+		Assert.Empty(dm.htDataTable);
 		Assert.Equal(12, rs.getBytesRemaining());
 		rs.close();
 
@@ -88,20 +100,15 @@ public class WorldTests : System.IDisposable
 	[Fact]
 	public void PlayerActionResolvesAnAbilityAndAnItemAndCountsTheItem()
 	{
-		GameDataLoader data = new GameDataLoader();
-		data.htData = new Hashtable();
-		Ability ability = new Ability();
-		ability.id = "A1_fire_blast";
-		ability.iconId = 41;
-		data.htData[ability.id] = ability;
-		Item arrows = new Item();
-		arrows.id = "I16_wooden_arrow";
-		arrows.iconId = 77;
-		arrows.stackSize = 99;
-		arrows.abilityId = string.Empty;
-		data.htData[arrows.id] = arrows;
+		// The game data as the scenes load it: GameDataMgr from Resources/gameData.
+		EngineHost.ResourcesPath = RepoResources();
 		GameDataMgr gdm = new GameObject("GameData").AddComponent<GameDataMgr>();
-		gdm.gameDataLoader = data;
+		gdm.matGuiAll = new Material();
+		gdm.matGuiAllDepth = new Material();
+		gdm.matGuiBackground = new Material();
+		gdm.ensureGameDataIsLoaded();
+		Ability ability = gdm.gameDataLoader.getAbility("A1_fire_blast");
+		Item arrows = gdm.gameDataLoader.getItem("I16_wooden_arrow");
 
 		ActorPlayer player = new GameObject("Player").AddComponent<ActorPlayer>();
 		player.PreLoadGame();
@@ -112,13 +119,13 @@ public class WorldTests : System.IDisposable
 		PlayerAction abilityLink = player.actionLinks[0];
 		abilityLink.SetData(PlayerAction.PLAYER_ACTION_ABILITY, "A1_fire_blast");
 		Assert.Same(player.abilityMgr.getAbilityInstance("A1_fire_blast"), abilityLink.abilityInstance);
-		Assert.Equal(41, abilityLink.iconId);
+		Assert.Equal(ability.iconId, abilityLink.iconId);
 		Assert.True(abilityLink.isValid());
 
 		PlayerAction itemLink = player.actionLinks[1];
 		itemLink.SetData(PlayerAction.PLAYER_ACTION_ITEM_USE, "I16_wooden_arrow");
 		Assert.Same(arrows, itemLink.item);
-		Assert.Equal(77, itemLink.iconId);
+		Assert.Equal(arrows.iconId, itemLink.iconId);
 		Assert.Equal(3, itemLink.getQuantityText());
 		Assert.True(itemLink.isEnabled());
 

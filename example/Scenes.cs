@@ -1,0 +1,296 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// The scenes of the game. In Unity they are engine files that are not in the sources; each builder here makes
+/// what the code finds in its scene (objects by name, components, inspector fields) and nothing more.
+/// </summary>
+public static class Scenes
+{
+	public static string zone2 = "ContSouthStart";	// Taryn Ridge, where HouseStart's ZoneEntrance leads
+	static Vector3 start = new Vector3(4.331f, -4.256f, -2.344f);	// GuiCreateCharacter.handleFinish
+
+	/// <summary>
+	/// Paths as on the iPhone (FileMgr: PathFinder.dataPath = dataPath/../../Documents, so the saves go to
+	/// runFolder/Documents), and one builder for every scene the code loads.
+	/// </summary>
+	public static void Register(string runFolder)
+	{
+		runFolder = Path.GetFullPath(runFolder);
+		Directory.CreateDirectory(Path.Combine(runFolder, "Documents"));
+		EngineHost.DataPath = Path.Combine(runFolder, "Fate.app", "Data");
+		EngineHost.PrefsPath = Path.Combine(runFolder, "PlayerPrefs.txt");
+		EngineHost.RegisterScene("MainMenu", MainMenu);
+		EngineHost.RegisterScene("CreateCharacter1", CreateCharacter);
+		EngineHost.RegisterScene("IntroLoader", () => Loader(typeof(IntroLoader)));
+		EngineHost.RegisterScene("PalaceBedroomIntro", PalaceBedroomIntro);
+		EngineHost.RegisterScene("NewGame", NewGame);
+		EngineHost.RegisterScene(ZoneInfo.ZONE_GAME_LOADER, () => Loader(typeof(GameLoader)));
+		EngineHost.RegisterScene("HouseStart", HouseStart);
+		EngineHost.RegisterScene(zone2, Zone2);
+	}
+
+	// ---- helpers ----
+
+	static GameObject Make(string name, Vector3 pos, params Type[] types)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = pos;
+		foreach (Type t in types) go.AddComponent(t);
+		return go;
+	}
+
+	static GameObject Make(string name, params Type[] types) { return Make(name, Vector3.zero, types); }
+
+	static T Get<T>(GameObject go) where T : Component { return go.GetComponent<T>(); }
+
+	static GameObject GameDataPrefab() { return Resources.Load("misc/GameData") as GameObject; }
+
+	static AudioClip Clip(string name) { AudioClip c = new AudioClip(); c.name = name; return c; }
+
+	static GameObject MainCamera(Vector3 pos, params Type[] more)
+	{
+		GameObject cam = Make("Main Camera", pos, typeof(Camera));
+		cam.tag = "MainCamera";
+		foreach (Type t in more) cam.AddComponent(t);
+		return cam;
+	}
+
+	// GuiMgr with its SpriteManager, Camera and AudioSource on `go`, and the sprite-manager objects it finds.
+	static GameObject Gui(GameObject go)
+	{
+		foreach (Type t in new Type[] { typeof(SpriteManager), typeof(Camera), typeof(AudioSource), typeof(GuiMgr) }) go.AddComponent(t);
+		Get<GuiMgr>(go).soundButtonClick = Clip("click");
+		Make("SpriteManagerTab", typeof(SpriteManager));
+		Make("SpriteManagerTabBackground", typeof(SpriteManager), typeof(Camera));
+		Make("SpriteManagerTabBackground2", typeof(SpriteManager), typeof(Camera));
+		Make("SpriteManagerTop", typeof(SpriteManager), typeof(Camera));
+		return go;
+	}
+
+	static void Background(string name)
+	{
+		Make(name, new Vector3(0.5f, 0.5f, 0f), typeof(GUITexture));
+	}
+
+	// ---- menus and loaders ----
+
+	static void MainMenu()
+	{
+		MainCamera(new Vector3(0f, 2f, -10f));
+		Gui(Make("GuiMgr"));
+		Background("Background");
+		Background("BackgroundLarge");
+		GameObject menu = Make("MainMenu", typeof(AudioSource), typeof(GUIMainMenu));
+		Get<AudioSource>(menu).clip = Clip("theme");
+		Get<GUIMainMenu>(menu).gameDataPrefab = GameDataPrefab();
+	}
+
+	static void CreateCharacter()
+	{
+		GameObject cam = MainCamera(new Vector3(0f, 1.5f, -6f));
+		GameObject close = Make("CloseCamera", new Vector3(0f, 1.2f, -2f), typeof(Camera));
+		close.SetActive(false);
+		Gui(Make("GuiMgr"));
+		Make("CamRace", new Vector3(0f, 1.5f, -4f));
+		Make("CamClass", new Vector3(0f, 1.4f, -3.5f));
+		Make("CamModel", new Vector3(0.5f, 1.3f, -3f));
+		Make("OrbitTarget", new Vector3(0f, 0.75f, 0f));
+		GameObject go = Make("CreateNewCharacter", typeof(PrefabMgr), typeof(CreateNewCharacter));
+		CreateNewCharacter cc = Get<CreateNewCharacter>(go);
+		cc.gameDataPrefab = GameDataPrefab();
+		cc.mainCamera = cam;
+		cc.closeCamera = close;
+		// layout, as fractions of the screen (lower-left origin)
+		cc.layoutTablePos = new Vector2(0.15f, 0.6f);
+		cc.layoutTableSpacing = new Vector2(4f, 4f);
+		cc.layoutTableModelPos = new Vector2(0.25f, 0.6f);
+		cc.layoutTableModelSpacing = new Vector2(4f, 4f);
+		cc.btnZoomPos = new Vector2(0.82f, 0.45f);
+		cc.layoutTitlePos = new Vector2(0.5f, 0.97f);
+		cc.layoutTextPos = new Vector2(0.7f, 0.6f);
+		cc.layoutSummaryPos = new Vector2(0.5f, 0.3f);
+	}
+
+	// IntroLoader and SceneLoader: the loader script and its Background.
+	static void Loader(Type loader)
+	{
+		Background("Background");
+		GameObject go = Make(loader.Name, loader);
+		if (loader == typeof(IntroLoader)) Get<IntroLoader>(go).gameDataPrefab = GameDataPrefab();
+		else Get<GameLoader>(go).gameDataPrefab = GameDataPrefab();
+	}
+
+	/// <summary>
+	/// The intro's content is not in the sources, and no code loads NewGame after it: this stands for the scene's
+	/// end, which goes on to NewGame after a few frames.
+	/// </summary>
+	static void PalaceBedroomIntro()
+	{
+		MainCamera(Vector3.zero);
+		Make("IntroEnd", typeof(IntroEnd));
+	}
+
+	class IntroEnd : MonoBehaviour
+	{
+		int frames;
+
+		void Update()
+		{
+			if (++frames == 10) Application.LoadLevel("NewGame");
+		}
+	}
+
+	// CreateNewGame writes the first save through the scene's Player (used as data only: its own script is off).
+	static void NewGame()
+	{
+		MainCamera(Vector3.zero);
+		GameObject player = Make(ActorPlayer.PLAYER_GAME_OBJECT, typeof(ActorPlayer));
+		Get<ActorPlayer>(player).enabled = false;
+		Make("CreateNewGame", typeof(CreateNewGame));
+	}
+
+	// ---- zones ----
+
+	// What every zone holds; returns GameMgr.
+	static GameObject Zone(string zoneName, bool outdoor, Vector3 playerPos)
+	{
+		GameObject player = Make(ActorPlayer.PLAYER_GAME_OBJECT, playerPos, typeof(CharacterController), typeof(ActorPlayer));
+		GameObject wake = Make("PlayerTrigger", playerPos, typeof(SphereCollider), typeof(PlayerTriggerWakeTarget));
+		Get<SphereCollider>(wake).isTrigger = true;
+		Get<SphereCollider>(wake).radius = 24f;
+		wake.transform.parent = player.transform;
+		Make("CameraTarget", playerPos + new Vector3(0f, 1.5f, 0f)).transform.parent = player.transform;
+		MainCamera(playerPos + new Vector3(0f, 3f, -4f), typeof(CameraSmooth));
+		GameObject zi = Make(ZoneInfo.ZONE_INFO_OBJECT, typeof(ZoneInfo));
+		Get<ZoneInfo>(zi).zoneName = zoneName;
+		Get<ZoneInfo>(zi).isOutdoor = outdoor;
+		Get<ZoneInfo>(zi).zoneMusic = ZoneInfo.BACKGROUND_MUSIC.NONE;
+		Make("ShadowMgr", typeof(SpriteManager));
+		Make("WorldIconMgr", typeof(SpriteManager));
+		Make("SpriteManagerMapOverview", typeof(SpriteManager), typeof(Camera));
+		Make("GuiCameraText", typeof(Camera));
+		Make("GuiCameraTextTop", typeof(Camera));
+		Make("GuiCameraInventory", typeof(Camera));
+		Make("PrefabMgr", typeof(PrefabMgr));
+		GameObject mgr = Gui(Make("GameMgr", typeof(StateMgr)));
+		mgr.AddComponent(typeof(GuiOverlayGame));
+		mgr.AddComponent(typeof(ParticleSystemMgr));
+		StateMgr sm = Get<StateMgr>(mgr);
+		sm.gameDataPrefab = GameDataPrefab();
+		sm.combatMusic = Clip("combatMusic");
+		sm.soundFootstep = Clip("footstep");
+		sm.soundCoins = Clip("coins");
+		sm.soundBagRustle = Clip("bagRustle");
+		sm.soundUnlock = Clip("unlock");
+		sm.soundDoor = Clip("door");
+		sm.soundSplash = Clip("splash");
+		sm.soundChestOpen = Clip("chestOpen");
+		sm.soundAcceptQuest = Clip("acceptQuest");
+		sm.soundCompleteQuest = Clip("completeQuest");
+		sm.soundTarget = Clip("target");
+		sm.soundActionBar = Clip("actionBar");
+		return mgr;
+	}
+
+	static T Place<T>(string name, Vector3 pos, string persistId) where T : Component
+	{
+		GameObject go = Make(name, pos, typeof(SphereCollider));
+		if (persistId != null) ((Persister)go.AddComponent(typeof(Persister))).persistId = persistId;
+		return (T)go.AddComponent(typeof(T));
+	}
+
+	static SpawnPoint Spawn(string npcId, Vector3 pos)
+	{
+		GameObject go = Make("SpawnPoint " + npcId, pos, typeof(SphereCollider), typeof(SpawnPoint));
+		go.layer = TagInfo.LAYER_SPAWN_POINT;
+		SpawnPoint sp = Get<SpawnPoint>(go);
+		sp.npcIds = new string[] { npcId };
+		return sp;
+	}
+
+	static void Entrance(string name, Vector3 pos, string targetZone, Vector3 targetPos)
+	{
+		ZoneEntrance ze = Place<ZoneEntrance>(name, pos, "entrance_" + name);
+		ze.targetZoneId = targetZone;
+		ze.targetPos = targetPos;
+	}
+
+	static void HouseStart()
+	{
+		Zone("My House", false, start);
+		Vector3 p = start;
+		// the opening cutscene (CutSceneStartGame): started by its activator when the player stands in it
+		Make("PosDefault", p);
+		Make("PosTroll", p);
+		Make("PosTalk", p + new Vector3(0f, 0f, 2f));
+		Make("CutCamSitting", p + new Vector3(1.5f, 1.5f, -1.5f));
+		Make("CutCam1", p + new Vector3(-2f, 1.6f, 3f));
+		Make("CutCam2", p + new Vector3(0f, 1.6f, 5f));
+		Make("CutCam3", p + new Vector3(2f, 1.6f, 3f));
+		Make("CutCam4", p + new Vector3(0f, 1.6f, 0.5f));
+		Get<AudioSource>(Make("SoundKnock", p, typeof(AudioSource))).clip = Clip("knock");
+		Spawn(Ids.roderick, p + new Vector3(0f, 0f, 3.5f));
+		GameObject cut = Make("CutSceneStartGame", typeof(CutSceneStartGame));
+		cut.SetActive(false);
+		GameObject act = Make("CutSceneActivator", p, typeof(BoxCollider), typeof(CutSceneActivator));
+		Get<BoxCollider>(act).isTrigger = true;
+		Get<BoxCollider>(act).size = new Vector3(3f, 3f, 3f);
+		Get<CutSceneActivator>(act).objCutScene = cut;
+
+		// one of each world object, around the player
+		Spawn(Ids.hostile, p + new Vector3(20f, 0f, 0f));
+		Spawn(Ids.merchant, p + new Vector3(-4f, 0f, 3f));
+		LootableChest chest = Place<LootableChest>("Chest", p + new Vector3(2f, 0f, -2f), "HouseStartChest");
+		chest.lootId = Ids.loot;
+		Entrance("Taryn Ridge", p + new Vector3(0f, 0f, -6f), zone2, Vector3.zero);
+		Place<Signpost>("Signpost", p + new Vector3(3f, 0f, 3f), null).signText = "Taryn Ridge, to the east";
+		GameObject gateOpen = Make("GateOpen", p + new Vector3(6.5f, 0f, 0.5f));
+		gateOpen.transform.eulerAngles = new Vector3(0f, 90f, 0f);
+		Gate gate = Place<Gate>("Gate", p + new Vector3(6f, 0f, 0f), "HouseStartGate");
+		gate.objOpenTransform = gateOpen;
+		Place<GateSwitch>("GateSwitch", p + new Vector3(6f, 0f, 2f), "HouseStartGateSwitch").objGate = gate.gameObject;
+		GameObject lift = Make("Lift", p + new Vector3(10f, 0f, 0f), typeof(BoxCollider), typeof(Persister), typeof(Lift));
+		lift.layer = TagInfo.LAYER_LIFT;
+		Get<Persister>(lift).persistId = "HouseStartLift";
+		Get<Lift>(lift).posEnd = p + new Vector3(10f, 4f, 0f);
+		GameObject doorOpen = Make("SecretDoorOpen", p + new Vector3(-6f, 0f, -1.5f));
+		GameObject doorActivate = Make("SecretDoorPassage", p + new Vector3(-6f, 0f, -1f));
+		doorActivate.SetActive(false);
+		GameObject door = Make("SecretDoor", p + new Vector3(-6f, 0f, 0f), typeof(BoxCollider), typeof(Persister), typeof(SecretDoor));
+		Get<Persister>(door).persistId = "HouseStartSecretDoor";
+		Get<SecretDoor>(door).objRevealedTransform = doorOpen;
+		Get<SecretDoor>(door).objActivate = doorActivate;
+		GameObject switched = Make("SecretDoorSwitchOn", p + new Vector3(-6f, 0.2f, 2f));
+		SecretDoorSwitch sds = Place<SecretDoorSwitch>("SecretDoorSwitch", p + new Vector3(-6f, 0f, 2f), "HouseStartSecretDoorSwitch");
+		sds.objTransformSwitched = switched;
+		sds.objSecretDoor = door;
+		Place<FishingSpot>("FishingSpot", p + new Vector3(0f, 0f, 8f), null);
+		// a horse on a short track (a horse without one is saved as the player's mount and comes back from the save)
+		GameObject trackEnd = Make("HorseTrackEnd", p + new Vector3(4f, 0f, 14f), typeof(TrackNode));
+		GameObject track = Make("HorseTrack", p + new Vector3(4f, 0f, 6f), typeof(TrackNode));
+		Get<TrackNode>(track).objNextNode = trackEnd;
+		GameObject horse = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("models/low/horse"), p + new Vector3(4f, 0f, 4f), Quaternion.identity);
+		horse.name = "Horse";
+		Get<RidableHorse>(horse).trackStart = track;
+	}
+
+	static void Zone2()
+	{
+		Vector3 p = Vector3.zero;
+		Zone("Taryn Ridge", true, p);
+		Entrance("My House", p + new Vector3(0f, 0f, 4f), "HouseStart", start);
+		Spawn(Ids.sufok, p + new Vector3(3f, 0f, 3f));
+	}
+
+	/// <summary>Ids of the game data (data/gameData.txt) the zones use.</summary>
+	public static class Ids
+	{
+		public static string roderick = "N5_roderick";
+		public static string hostile = "N1_bandit";
+		public static string merchant = "N3_merchant";
+		public static string sufok = "N2_sufok";
+		public static string loot = "L3_chest";
+	}
+}
