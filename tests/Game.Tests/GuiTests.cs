@@ -21,16 +21,12 @@ public class GuiTests : IDisposable
 	Handler h = new Handler();
 	GuiMgr gm;
 
-	// A scene like the main menu's: GuiMgr with its sprite managers; the GUI text prefabs in Resources.
+	// A scene like the main menu's: GuiMgr with its sprite managers; the GUI text prefabs of Resources.
 	public GuiTests()
 	{
 		EngineHost.Reset();
 		EngineHost.SetScreen(480, 320);
-		string res = Path.Combine(Path.GetTempPath(), "guitests-res");
-		Directory.CreateDirectory(res + "/GuiText/low");
-		foreach (string n in new[] { "", "UpperLeft", "UpperRight", "UpperRightBlack", "Center", "CenterBlack", "UpperLeftSmall" })
-			File.WriteAllText(res + "/GuiText/low/GuiTextPrefab" + n + ".prefab", "go T\n\tcomp GUIText\n");
-		EngineHost.ResourcesPath = res;
+		EngineHost.ResourcesPath = Path.Combine(Play.Repo(), "Resources");
 		EngineHost.RegisterScene("gui", () => {
 			GameObject go = new GameObject("GuiMgr");
 			go.tag = "MainCamera";
