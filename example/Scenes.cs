@@ -29,6 +29,7 @@ public static class Scenes
 		EngineHost.RegisterScene(ZoneInfo.ZONE_GAME_LOADER, () => Loader(typeof(GameLoader)));
 		EngineHost.RegisterScene("HouseStart", HouseStart);
 		EngineHost.RegisterScene(zone2, Zone2);
+		EngineHost.RegisterScene("Cellar", Cellar);
 	}
 
 	// ---- helpers ----
@@ -174,6 +175,10 @@ public static class Scenes
 		Make("GuiCameraTextTop", typeof(Camera));
 		Make("GuiCameraInventory", typeof(Camera));
 		Make("PrefabMgr", typeof(PrefabMgr));
+		// the ground, for the code's downward rays (ZoneInfo.getWorldPosition, the player's world node)
+		GameObject ground = Make("Ground", playerPos + new Vector3(0f, -0.5f, 0f), typeof(BoxCollider));
+		ground.layer = TagInfo.LAYER_TERRAIN_WORLD;
+		Get<BoxCollider>(ground).size = new Vector3(200f, 1f, 200f);
 		GameObject mgr = Gui(Make("GameMgr", typeof(StateMgr)));
 		mgr.AddComponent(typeof(GuiOverlayGame));
 		mgr.AddComponent(typeof(ParticleSystemMgr));
@@ -230,6 +235,7 @@ public static class Scenes
 		Make("CutCam2", p + new Vector3(0f, 1.6f, 5f));
 		Make("CutCam3", p + new Vector3(2f, 1.6f, 3f));
 		Make("CutCam4", p + new Vector3(0f, 1.6f, 0.5f));
+		Make("IowenPos", p + new Vector3(0f, 0f, 3f));	// where the memory crystal's spirit stands (CutSceneSpeakSpirit)
 		Get<AudioSource>(Make("SoundKnock", p, typeof(AudioSource))).clip = Clip("knock");
 		Spawn(Ids.roderick, p + new Vector3(0f, 0f, 3.5f));
 		GameObject cut = Make("CutSceneStartGame", typeof(CutSceneStartGame));
@@ -238,12 +244,19 @@ public static class Scenes
 		Get<BoxCollider>(act).isTrigger = true;
 		Get<BoxCollider>(act).size = new Vector3(3f, 3f, 3f);
 		Get<CutSceneActivator>(act).objCutScene = cut;
+		// the tips of the first steps (BasicTutorial), once the opening cutscene has been seen
+		Make("BasicTutorial", typeof(BasicTutorial));
 
 		// one of each world object, around the player
 		Spawn(Ids.hostile, p + new Vector3(20f, 0f, 0f));
+		Spawn(Ids.hostile, p + new Vector3(21f, 0f, 2.5f));	// its mate, for the area abilities
 		Spawn(Ids.merchant, p + new Vector3(-4f, 0f, 3f));
 		LootableChest chest = Place<LootableChest>("Chest", p + new Vector3(2f, 0f, -2f), "HouseStartChest");
 		chest.lootId = Ids.loot;
+		chest.defaultLockLevel = 1;	// opens with its key (the merchant sells two) or a pick lock
+		chest.itemIdKey = "I811_iron_key";
+		chest.defaultDisarmLevel = 1;
+		chest.trapAbilityId = "A722_trap";
 		Entrance("Taryn Ridge", p + new Vector3(0f, 0f, -6f), zone2, Vector3.zero);
 		Place<Signpost>("Signpost", p + new Vector3(3f, 0f, 3f), null).signText = "Taryn Ridge, to the east";
 		GameObject gateOpen = Make("GateOpen", p + new Vector3(6.5f, 0f, 0.5f));
@@ -267,6 +280,9 @@ public static class Scenes
 		sds.objTransformSwitched = switched;
 		sds.objSecretDoor = door;
 		Place<FishingSpot>("FishingSpot", p + new Vector3(0f, 0f, 8f), null);
+		// the quest giver beside the merchant (his own spawn stays in Taryn Ridge), and a work table
+		Spawn(Ids.sufok, p + new Vector3(-2f, 0f, 5f));
+		Place<CraftStation>("Work Table", p + new Vector3(-1.5f, 0f, 2f), null).craftStation = Recipe.CRAFT_STATION_TYPE_WORK_TABLE;
 		// a horse on a short track (a horse without one is saved as the player's mount and comes back from the save)
 		GameObject trackEnd = Make("HorseTrackEnd", p + new Vector3(4f, 0f, 14f), typeof(TrackNode));
 		GameObject track = Make("HorseTrack", p + new Vector3(4f, 0f, 6f), typeof(TrackNode));
@@ -274,6 +290,30 @@ public static class Scenes
 		GameObject horse = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("models/low/horse"), p + new Vector3(4f, 0f, 4f), Quaternion.identity);
 		horse.name = "Horse";
 		Get<RidableHorse>(horse).trackStart = track;
+		HouseStartWorld(p);
+		// move and fight: a floor below the level for the double tap's ray, a ladder against a wall, a pool, the NPCs' path
+		GameObject floor = Make("Floor", p + new Vector3(0f, -2f, 0f), typeof(BoxCollider));
+		floor.layer = TagInfo.LAYER_TERRAIN_WORLD;
+		Get<BoxCollider>(floor).size = new Vector3(120f, 1f, 120f);
+		GameObject wall = Make("LadderWall", p + new Vector3(-12f, 3f, -7.2f), typeof(BoxCollider));
+		wall.layer = TagInfo.LAYER_TERRAIN_OBJECT;
+		Get<BoxCollider>(wall).size = new Vector3(2f, 8f, 0.4f);
+		GameObject ladder = Make("Ladder", p + new Vector3(-12f, 3f, -6f), typeof(BoxCollider), typeof(Climbable));
+		ladder.transform.eulerAngles = new Vector3(0f, 180f, 0f);
+		Get<BoxCollider>(ladder).isTrigger = true;
+		Get<BoxCollider>(ladder).size = new Vector3(2f, 8f, 2f);
+		GameObject pool = Make("Pool", p + new Vector3(-12f, -0.2f, 6f), typeof(BoxCollider), typeof(DeepWater));
+		Get<BoxCollider>(pool).isTrigger = true;
+		Get<BoxCollider>(pool).size = new Vector3(6f, 2.4f, 6f);
+		Waypoint last = null;
+		foreach (Vector3 w in new Vector3[] { new Vector3(1f, 0f, -3f), new Vector3(8f, 0f, -4f), new Vector3(15f, 0f, -4f), new Vector3(20f, 0f, -2f) }) {
+			GameObject go = Make("Waypoint", p + w, typeof(Waypoint));
+			go.tag = TagInfo.TAG_WAYPOINT;
+			if (last != null) last.connections[0] = go;
+			last = Get<Waypoint>(go);
+		}
+		// a second bandit, beyond the wake radius from the start
+		Spawn(Ids.hostile, p + new Vector3(-20f, 0f, -40f));
 	}
 
 	static void Zone2()
@@ -282,6 +322,112 @@ public static class Scenes
 		Zone("Taryn Ridge", true, p);
 		Entrance("My House", p + new Vector3(0f, 0f, 4f), "HouseStart", start);
 		Spawn(Ids.sufok, p + new Vector3(3f, 0f, 3f));
+		// the view of the village when the player first comes with Q7 (CutSceneTarynRidge)
+		Make("CamTarynRidge", p + new Vector3(-3f, 4f, -6f));
+		Activator("CutSceneTarynRidge", typeof(CutSceneTarynRidge), p).conditionQuestActive = "Q7_find_sufok";
+		// two bandits on the road north, out of reach until the player walks toward them (EncounterBandits)
+		Make("BanditCam1", p + new Vector3(3f, 2f, 16f));
+		CutSceneActivator bandits = Activator("EncounterBandits", typeof(EncounterBandits), p + new Vector3(0f, 0f, 20f));
+		EncounterBandits enc = (EncounterBandits)bandits.objCutScene.GetComponent(typeof(EncounterBandits));
+		enc.encounterId = "ridge_road";
+		enc.objSpawns = new GameObject[] { Spawn(Ids.hostile, p + new Vector3(-4f, 0f, 40f)).gameObject, Spawn(Ids.hostile, p + new Vector3(4f, 0f, 40f)).gameObject };
+		// time of day (a sun and the ambient light follow the game time), weather and the zone's music
+		ZoneInfo zi = (ZoneInfo)UnityEngine.Object.FindObjectOfType(typeof(ZoneInfo));
+		zi.zoneMusic = ZoneInfo.BACKGROUND_MUSIC.OUTDOORS;
+		zi.enableWeather = true;
+		zi.weatherSystemPrefab = Resources.Load("particles/rain") as GameObject;
+		zi.weatherDelayTicks = 20;
+		zi.weatherDurationTicks = 10;
+		Color[] colors = { new Color(0.1f, 0.1f, 0.3f), new Color(0.9f, 0.6f, 0.4f), new Color(1f, 1f, 0.9f), new Color(0.8f, 0.4f, 0.3f) };
+		LightCycle sun = Get<LightCycle>(Make("Sun", typeof(Light), typeof(LightCycle)));
+		sun.lightColors = colors;
+		sun.lightAngles = new Vector3[] { new Vector3(-30f, 0f, 0f), new Vector3(10f, 90f, 0f), new Vector3(80f, 180f, 0f), new Vector3(10f, 270f, 0f) };
+		AmbientCycle ambient = Get<AmbientCycle>(Make("Ambient", typeof(AmbientCycle)));
+		ambient.lightColors = colors;
+		ambient.syncMaterials = new Material[0];
+		Zone2World(p);
+	}
+
+	// ---- world jobs: entrances, map, world objects, mounts, fishing ----
+
+	static ZoneEntrance Entrance(string name, Vector3 pos, string targetZone, int lockLevel, string keyItemId)
+	{
+		ZoneEntrance ze = Place<ZoneEntrance>(name, pos, "entrance_" + name);
+		ze.targetZoneId = targetZone;
+		ze.lockLevel = lockLevel;
+		ze.keyItemId = keyItemId;
+		return ze;
+	}
+
+	// The zone's map (maps/low/NAME), its MapInfo over a square of the world, and labels in map pixels.
+	static void Map(string map, Rect world, string[] labels, Vector2[] positions)
+	{
+		((ZoneInfo)UnityEngine.Object.FindObjectOfType(typeof(ZoneInfo))).zoneMap = map;
+		Get<MapInfo>(Make("MapInfo", typeof(MapInfo))).worldRect = world;
+		MapLabels ml = Get<MapLabels>(Make("MapLabels", typeof(MapLabels)));
+		ml.labels = labels;
+		ml.labelPosition = positions;
+	}
+
+	static void HouseStartWorld(Vector3 p)
+	{
+		Map("housestart", new Rect(p.x - 20f, p.z - 12f, 40f, 40f), new string[] { "Tamsin's stall", "Pond" },
+			new Vector2[] { new Vector2(205f, 192f), new Vector2(256f, 256f) });
+		LootableChest supplies = Place<LootableChest>("Supplies", p + new Vector3(-2.5f, 0f, -1.5f), "HouseStartSupplies");
+		supplies.lootId = "L9_supplies";
+		// a cellar (a template zone) behind a locked door, and a path to Taryn Ridge that is barred from 20:00 to 9:00
+		ZoneEntrance cellar = Entrance("Old Cellar", p + new Vector3(-3f, 0f, -6f), "Cellar", 1, "I811_iron_key");
+		cellar.isTargetTemplate = true;
+		cellar.templateZoneName = "Old Cellar";
+		ZoneEntrance path = Entrance("Ridge Path", p + new Vector3(3f, 0f, -6f), zone2, 2, null);
+		path.targetObjectName = "My House";
+		path.hourLocked = 20;
+		path.hourUnlocked = 9;
+		Place<Signpost>("Signpost2", p + new Vector3(-3f, 0f, -4f), null).signText = "The old cellar. Keep out!";
+		GameObject ironOpen = Make("IronGateOpen", p + new Vector3(-8.5f, 0f, 5.5f));
+		Gate iron = Place<Gate>("Iron Gate", p + new Vector3(-9f, 0f, 5f), "HouseStartIronGate");
+		iron.objOpenTransform = ironOpen;
+		iron.lockLevel = 1;
+		iron.keyItemId = "I811_iron_key";
+		Place<LiftSwitch>("LiftSwitch", p + new Vector3(7f, 0f, -2f), "HouseStartLiftSwitch").objLift = GameObject.Find("Lift");
+		SwingTrap swing = Place<SwingTrap>("SwingTrap", p + new Vector3(12f, 0f, 4f), "HouseStartSwingTrap");
+		swing.rotationDown = new Vector3(0f, 0f, 90f);
+		swing.swingTime = 2f;
+		GameObject ball = Make("BallTrap", p + new Vector3(12f, 3f, -4f), typeof(SphereCollider), typeof(Rigidbody), typeof(Persister), typeof(BallTrap));
+		Get<Rigidbody>(ball).isKinematic = true;
+		Get<Persister>(ball).persistId = "HouseStartBallTrap";
+		// a teleporter stone that sends whoever steps on it to the pond
+		GameObject tp = Make("Teleporter", p + new Vector3(-8f, 0f, -4f), typeof(BoxCollider), typeof(Teleporter));
+		Get<BoxCollider>(tp).isTrigger = true;
+		Get<BoxCollider>(tp).size = new Vector3(2f, 2f, 2f);
+		Get<Teleporter>(tp).objTarget = Make("TeleportTarget", p + new Vector3(0f, 0f, 5f));
+	}
+
+	static void Zone2World(Vector3 p)
+	{
+		((ZoneInfo)UnityEngine.Object.FindObjectOfType(typeof(ZoneInfo))).mountLevelAllowed = 1;
+		Map("contsouth-topdown", new Rect(p.x - 64f, p.z - 64f, 128f, 128f), new string[] { "Sufok's camp" }, new Vector2[] { new Vector2(268f, 268f) });
+		Place<FishingSpot>("Ridge Pond", p + new Vector3(-6f, 0f, 6f), null).catchItemIds = new string[] { "I531", "I802_wood" };
+	}
+
+	// The template zone behind the Old Cellar door: its name and contents come from the entrance's table.
+	static void Cellar()
+	{
+		Zone("Cellar", false, Vector3.zero);
+		((ZoneInfo)UnityEngine.Object.FindObjectOfType(typeof(ZoneInfo))).isTemplateZone = true;
+		Place<ZoneEntrance>("Way Out", new Vector3(0f, 0f, -3f), "entrance_CellarExit").isTemplateExit = true;
+	}
+
+	// A cutscene object (inactive until its activator starts it) and the activator the player walks into.
+	static CutSceneActivator Activator(string name, Type cutScene, Vector3 pos)
+	{
+		GameObject cut = Make(name, cutScene);
+		cut.SetActive(false);
+		GameObject act = Make(name + "Activator", pos, typeof(BoxCollider), typeof(CutSceneActivator));
+		Get<BoxCollider>(act).isTrigger = true;
+		Get<BoxCollider>(act).size = new Vector3(3f, 3f, 3f);
+		Get<CutSceneActivator>(act).objCutScene = cut;
+		return Get<CutSceneActivator>(act);
 	}
 
 	/// <summary>Ids of the game data (data/gameData.txt) the zones use.</summary>

@@ -77,6 +77,11 @@ public class GUIMainMenu : MonoBehaviour
 
 		// create the menu handler
 		this.handler = new MainMenuHandler(this);
+		handler.elemCloudStorage = GuiMgr.instance.CreateSpriteLabelButton(MainMenuHandler.GROUP_MAIN, "Cloud Storage", Vector2.zero, TagInfo.LAYER_GUI_TEXT_TOP, GuiMgr.BUTTON_LARGE);
+		handler.elemCloudStorage.SetData("Cloud");
+		handler.elemCloudStorage.handler = handler;
+		handler.groupMain.layoutGroup.addElement(handler.elemCloudStorage);
+		GuiMgr.instance.ShowOnlyGroup(MainMenuHandler.GROUP_MAIN);
 
 		if (jumpToOptions)
 		{

@@ -268,6 +268,7 @@ public class GuiOverlayItemDetailPopup : GuiHandler
 
     public override void onShowGroup(GuiElementGroup group)
     {
+        guiMgr.primaryGroup = this.group;	// its buttons take the touch before the slots it covers
         Vector2 rectPos = this.group.m_Rect.getLowerLeft();
         Vector2 rectSize = this.group.m_Rect.getSize();
 

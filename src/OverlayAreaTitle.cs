@@ -12,6 +12,12 @@ public class OverlayAreaTitle : MonoBehaviour
 	
 	private float timeStart;
 	
+	// Instantiated at the origin (GuiOverlayGame.createOverlayMessage): the message shows in the screen's middle.
+	void Awake()
+	{
+		transform.position = new Vector3(0.5f, 0.5f, transform.position.z);
+	}
+
 	void Start()
 	{
 		timeStart = Time.time;

@@ -21,12 +21,14 @@ namespace UnityEngine
 			set { s_PersistentDataPath = value; }
 		}
 
-		// Folder Resources.Load reads. Default: the Resources folder beside Game.csproj (searched upwards from the program).
+		// Folder Resources.Load reads. Default: the Resources folder beside Game.csproj (searched upwards from the program,
+		// then from the current folder).
 		public static string ResourcesPath {
 			get {
 				if (s_ResourcesPath != null) return s_ResourcesPath;
-				for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-					if (File.Exists(Path.Combine(d.FullName, "Game.csproj"))) return s_ResourcesPath = Path.Combine(d.FullName, "Resources");
+				foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+					for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+						if (File.Exists(Path.Combine(d.FullName, "Game.csproj"))) return s_ResourcesPath = Path.Combine(d.FullName, "Resources");
 				return s_ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 			}
 			set { s_ResourcesPath = value; }

@@ -44,12 +44,27 @@ namespace UnityEngine
 		static Frame s_Current = new Frame();
 		static Vector3 s_MousePosition;
 		static bool s_MouseDown, s_MouseUp;
+		// Tap count as on the device: a touch that begins within 0.3 s and 30 px of the end of the last tap (a touch
+		// that did not move) counts on.
+		static float s_LastTapEnd = -1f;
+		static Vector2 s_LastTapPos;
+		static int s_TapCount;
+		static bool s_Moved;
 
 		internal static void BeginFrame()
 		{
 			s_Current = s_Queue.Count > 0 ? s_Queue.Dequeue() : new Frame();
 			s_MouseDown = s_MouseUp = false;
-			foreach (Touch t in s_Current.touches) {
+			for (int i = 0; i < s_Current.touches.Count; i++) {
+				Touch t = s_Current.touches[i];
+				if (t.m_Phase == TouchPhase.Began) {
+					s_TapCount = s_LastTapEnd >= 0f && Time.realtimeSinceStartup - s_LastTapEnd < 0.3f && (t.m_Position - s_LastTapPos).magnitude < 30f ? s_TapCount + 1 : 1;
+					s_Moved = false;
+				}
+				if (t.m_Phase == TouchPhase.Moved) s_Moved = true;
+				t.m_TapCount = s_TapCount;
+				if (t.m_Phase == TouchPhase.Ended) { s_LastTapEnd = s_Moved ? -1f : Time.realtimeSinceStartup; s_LastTapPos = t.m_Position; }
+				s_Current.touches[i] = t;
 				s_MousePosition = new Vector3(t.m_Position.x, t.m_Position.y, 0f);
 				if (t.m_Phase == TouchPhase.Began) s_MouseDown = true;
 				if (t.m_Phase == TouchPhase.Ended) s_MouseUp = true;
@@ -62,6 +77,7 @@ namespace UnityEngine
 			s_Current = new Frame();
 			s_MousePosition = Vector3.zero;
 			s_MouseDown = s_MouseUp = false;
+			s_LastTapEnd = -1f;
 		}
 
 		public static int touchCount { get { return s_Current.touches.Count; } }
