@@ -80,12 +80,13 @@ public static class Scenes
 	static void MainMenu()
 	{
 		MainCamera(new Vector3(0f, 2f, -10f));
-		Gui(Make("GuiMgr"));
-		Background("Background");
-		Background("BackgroundLarge");
+		// the menu's music first: PlayerOptions.ApplyOptionsMenu takes the first AudioSource found as the music
 		GameObject menu = Make("MainMenu", typeof(AudioSource), typeof(GUIMainMenu));
 		Get<AudioSource>(menu).clip = Clip("theme");
 		Get<GUIMainMenu>(menu).gameDataPrefab = GameDataPrefab();
+		Gui(Make("GuiMgr"));
+		Background("Background");
+		Background("BackgroundLarge");
 	}
 
 	static void CreateCharacter()
@@ -175,10 +176,6 @@ public static class Scenes
 		Make("GuiCameraTextTop", typeof(Camera));
 		Make("GuiCameraInventory", typeof(Camera));
 		Make("PrefabMgr", typeof(PrefabMgr));
-		// the ground, for the code's downward rays (ZoneInfo.getWorldPosition, the player's world node)
-		GameObject ground = Make("Ground", playerPos + new Vector3(0f, -0.5f, 0f), typeof(BoxCollider));
-		ground.layer = TagInfo.LAYER_TERRAIN_WORLD;
-		Get<BoxCollider>(ground).size = new Vector3(200f, 1f, 200f);
 		GameObject mgr = Gui(Make("GameMgr", typeof(StateMgr)));
 		mgr.AddComponent(typeof(GuiOverlayGame));
 		mgr.AddComponent(typeof(ParticleSystemMgr));
@@ -259,15 +256,15 @@ public static class Scenes
 		chest.trapAbilityId = "A722_trap";
 		Entrance("Taryn Ridge", p + new Vector3(0f, 0f, -6f), zone2, Vector3.zero);
 		Place<Signpost>("Signpost", p + new Vector3(3f, 0f, 3f), null).signText = "Taryn Ridge, to the east";
-		GameObject gateOpen = Make("GateOpen", p + new Vector3(6.5f, 0f, 0.5f));
+		GameObject gateOpen = Make("GateOpen", p + new Vector3(-3.5f, 0f, 10.5f));
 		gateOpen.transform.eulerAngles = new Vector3(0f, 90f, 0f);
-		Gate gate = Place<Gate>("Gate", p + new Vector3(6f, 0f, 0f), "HouseStartGate");
+		Gate gate = Place<Gate>("Gate", p + new Vector3(-4f, 0f, 10f), "HouseStartGate");
 		gate.objOpenTransform = gateOpen;
-		Place<GateSwitch>("GateSwitch", p + new Vector3(6f, 0f, 2f), "HouseStartGateSwitch").objGate = gate.gameObject;
-		GameObject lift = Make("Lift", p + new Vector3(10f, 0f, 0f), typeof(BoxCollider), typeof(Persister), typeof(Lift));
+		Place<GateSwitch>("GateSwitch", p + new Vector3(-2f, 0f, 10f), "HouseStartGateSwitch").objGate = gate.gameObject;
+		GameObject lift = Make("Lift", p + new Vector3(-12f, 0f, 8f), typeof(BoxCollider), typeof(Persister), typeof(Lift));
 		lift.layer = TagInfo.LAYER_LIFT;
 		Get<Persister>(lift).persistId = "HouseStartLift";
-		Get<Lift>(lift).posEnd = p + new Vector3(10f, 4f, 0f);
+		Get<Lift>(lift).posEnd = p + new Vector3(-12f, 4f, 8f);
 		GameObject doorOpen = Make("SecretDoorOpen", p + new Vector3(-6f, 0f, -1.5f));
 		GameObject doorActivate = Make("SecretDoorPassage", p + new Vector3(-6f, 0f, -1f));
 		doorActivate.SetActive(false);
@@ -346,6 +343,7 @@ public static class Scenes
 		ambient.lightColors = colors;
 		ambient.syncMaterials = new Material[0];
 		Zone2World(p);
+		OldCamp(p);
 	}
 
 	// ---- world jobs: entrances, map, world objects, mounts, fishing ----
@@ -383,13 +381,13 @@ public static class Scenes
 		path.targetObjectName = "My House";
 		path.hourLocked = 20;
 		path.hourUnlocked = 9;
-		Place<Signpost>("Signpost2", p + new Vector3(-3f, 0f, -4f), null).signText = "The old cellar. Keep out!";
+		Place<Signpost>("Signpost2", p + new Vector3(-5f, 0f, -3f), null).signText = "The old cellar. Keep out!";
 		GameObject ironOpen = Make("IronGateOpen", p + new Vector3(-8.5f, 0f, 5.5f));
 		Gate iron = Place<Gate>("Iron Gate", p + new Vector3(-9f, 0f, 5f), "HouseStartIronGate");
 		iron.objOpenTransform = ironOpen;
 		iron.lockLevel = 1;
 		iron.keyItemId = "I811_iron_key";
-		Place<LiftSwitch>("LiftSwitch", p + new Vector3(7f, 0f, -2f), "HouseStartLiftSwitch").objLift = GameObject.Find("Lift");
+		Place<LiftSwitch>("LiftSwitch", p + new Vector3(-11f, 0f, 6f), "HouseStartLiftSwitch").objLift = GameObject.Find("Lift");
 		SwingTrap swing = Place<SwingTrap>("SwingTrap", p + new Vector3(12f, 0f, 4f), "HouseStartSwingTrap");
 		swing.rotationDown = new Vector3(0f, 0f, 90f);
 		swing.swingTime = 2f;
@@ -403,8 +401,17 @@ public static class Scenes
 		Get<Teleporter>(tp).objTarget = Make("TeleportTarget", p + new Vector3(0f, 0f, 5f));
 	}
 
+	// The ground, for the code's downward rays (ZoneInfo.getWorldPosition: a target object, a summoned mount).
+	static void Ground(Vector3 p)
+	{
+		GameObject ground = Make("Ground", p + new Vector3(0f, -0.5f, 0f), typeof(BoxCollider));
+		ground.layer = TagInfo.LAYER_TERRAIN_WORLD;
+		Get<BoxCollider>(ground).size = new Vector3(200f, 1f, 200f);
+	}
+
 	static void Zone2World(Vector3 p)
 	{
+		Ground(p);
 		((ZoneInfo)UnityEngine.Object.FindObjectOfType(typeof(ZoneInfo))).mountLevelAllowed = 1;
 		Map("contsouth-topdown", new Rect(p.x - 64f, p.z - 64f, 128f, 128f), new string[] { "Sufok's camp" }, new Vector2[] { new Vector2(268f, 268f) });
 		Place<FishingSpot>("Ridge Pond", p + new Vector3(-6f, 0f, 6f), null).catchItemIds = new string[] { "I531", "I802_wood" };
@@ -414,6 +421,7 @@ public static class Scenes
 	static void Cellar()
 	{
 		Zone("Cellar", false, Vector3.zero);
+		Ground(Vector3.zero);
 		((ZoneInfo)UnityEngine.Object.FindObjectOfType(typeof(ZoneInfo))).isTemplateZone = true;
 		Place<ZoneEntrance>("Way Out", new Vector3(0f, 0f, -3f), "entrance_CellarExit").isTemplateExit = true;
 	}
@@ -428,6 +436,19 @@ public static class Scenes
 		Get<BoxCollider>(act).size = new Vector3(3f, 3f, 3f);
 		Get<CutSceneActivator>(act).objCutScene = cut;
 		return Get<CutSceneActivator>(act);
+	}
+
+	// Brannoc the mercenary south of Taryn Ridge (beyond the wake radius from the way in), and the old camp of the
+	// journal's quest (Q3): its zone sets the game flag when the player enters; its location flags an NPC that
+	// enters (N4_mercenary + "_" + "camp").
+	static void OldCamp(Vector3 p)
+	{
+		Spawn("N4_mercenary", p + new Vector3(0f, 0f, -30f));
+		GameObject camp = Make("Old Camp", p + new Vector3(0f, 0f, -42f), typeof(BoxCollider), typeof(GameFlagZone), typeof(LocationMsg));
+		Get<BoxCollider>(camp).isTrigger = true;
+		Get<BoxCollider>(camp).size = new Vector3(8f, 4f, 8f);
+		Get<GameFlagZone>(camp).gameFlag = "gf_old_camp";
+		Get<LocationMsg>(camp).locName = "camp";
 	}
 
 	/// <summary>Ids of the game data (data/gameData.txt) the zones use.</summary>

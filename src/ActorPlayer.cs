@@ -1571,12 +1571,11 @@ public class ActorPlayer : ActorBase, WaterListener
         questMgr.saveToStream(stm);
         achievementMgr.saveToStream(stm);
         craftingMgr.saveToStream(stm);
-        // An empty string is written in both branches. loadFromStream still reads this field into
-        // mountObjName.
+        // loadFromStream reads this field into mountObjName, and the horse of that name remounts.
         if (ridable == null)
             stm.writeString(string.Empty);
         else
-            stm.writeString(string.Empty);
+            stm.writeString(ridable.gameObject.name);
 
         for (int i = 0; i < NUM_ACTION_LINKS; i++)
         {

@@ -159,7 +159,7 @@ public class FactionMgr
             if (getFactionValue(title.factionId) >= title.value)
                 if (StateMgr.instance.player.achievementMgr.hasAchievement(title.name) == false)
                 {
-                    StateMgr.instance.player.achievementMgr.ensureAchievement(title.name, Achievement.ACHIEVEMENT_TYPE_TITLE);
+                    StateMgr.instance.player.achievementMgr.addAchievement(new Achievement(title.name, title.name, 1, Achievement.ACHIEVEMENT_TYPE_TITLE));
                     StateMgr.instance.player.guiGame.notifyAchieve(title.name);
                 }
     }

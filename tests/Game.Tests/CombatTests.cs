@@ -159,7 +159,7 @@ public class CombatTests
 		Assert.True(b.isAggro);
 		Assert.True(minZ < spawnZ - 3f);
 		// the fight: each tap on ATTACK swings; the numbers float over the actors. Unarmed (a new ranger has no
-		// weapon) against the bandit and its mate, the player loses and dies.
+		// weapon in hand yet) against the bandit and its mate, the player loses and dies.
 		string seen = "";
 		for (int i = 0; i < 900 && !p.isDead; i++) {
 			if (i % 15 == 0) EngineHost.Tap(415, 30);

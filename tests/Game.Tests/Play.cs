@@ -23,6 +23,7 @@ public static class Play
 	/// <summary>The engine starts again on the same run folder (saves and PlayerPrefs kept).</summary>
 	public static void Restart(string run)
 	{
+		GameEventMgr.TICK_DURATION = 2.0f;	// a new start of the app begins its statics anew (haste time sets this one)
 		EngineHost.Reset();
 		EngineHost.ResourcesPath = Path.Combine(Repo(), "Resources");
 		Program.Start(run, 480, 320);
