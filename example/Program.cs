@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The engine's and the device's part: loads the first scene (MainMenu), runs the frames and reads commands, one a
 /// line, from a file or standard input:
-///   tap X Y | drag X1 Y1 X2 Y2 | key NAME | type TEXT | wait SECONDS | screen | quit
+///   tap X Y | drag X1 Y1 X2 Y2 [FRAMES (default 5)] | key NAME | type TEXT | wait SECONDS | screen | quit
 /// Screen positions are pixels with the origin at the lower left, as the touches of the device.
 /// Arguments: [input file] [--run FOLDER (default: current folder)] [--size WIDTHxHEIGHT (default 480x320)]
 /// </summary>
@@ -57,8 +57,9 @@ public static class Program
 			Run(0.5f);
 			break;
 		case "drag":
-			EngineHost.Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4]));
-			Run(0.5f);
+			int frames = w.Length > 5 ? int.Parse(w[5]) : 5;
+			EngineHost.Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4]), frames);
+			Run(Math.Max(0.5f, (frames + 6) / 30f));
 			break;
 		case "key":
 			EngineHost.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1]));

@@ -18,7 +18,7 @@ public class ItemTests
 	static void Cmd(string c) { Program.Command(c); }
 
 	// A finger moved slowly enough for the inventory to take it as a drag (30 frames).
-	static void Drag(int x1, int y1, int x2, int y2) { EngineHost.Drag(x1, y1, x2, y2, 30); Program.Run(1.2f); }
+	static void Drag(int x1, int y1, int x2, int y2) { Cmd("drag " + x1 + " " + y1 + " " + x2 + " " + y2 + " 30"); }
 
 	static int Count(string itemId) { return P.inventory.getTotalItemQuantity(itemId); }
 
@@ -215,7 +215,7 @@ public class ItemTests
 			Assert.True(Shows("(Auto Saved)"));
 			Assert.Equal(700, PlayerPrefs.GetInt("KP", 0));
 			Assert.Equal(1, Count("I664"));
-			for (int i = 0; i < 50 && logged == null; i++) Cmd("wait 0.1");
+			for (int i = 0; i < 100 && logged == null; i++) { System.Threading.Thread.Sleep(50); Cmd("wait 0.1"); }	// the reply takes real time
 			Assert.Contains("action=log", logged);
 			Assert.Matches("event=I664(,|%2[cC])1", logged);
 
