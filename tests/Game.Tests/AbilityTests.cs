@@ -1,3 +1,4 @@
+using static Play;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -15,14 +16,6 @@ public class AbilityTests
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(go.transform.position + Vector3.up);
 		Program.Command(string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", s.x, s.y));
-	}
-
-	static void TapIcon(int icon)
-	{
-		string shot = Program.Screenshot();
-		System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(shot, "sprite icon " + icon + " at (-?\\d+),(-?\\d+) size (\\d+)x(\\d+)");
-		Assert.True(m.Success, "no icon " + icon + " on " + shot);
-		Program.Command("tap " + (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2) + " " + (int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2));
 	}
 
 	static bool Shows(string text) { return Program.Screenshot().Contains(text); }

@@ -1,3 +1,4 @@
+using static Play;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -25,15 +26,6 @@ public class AchievementTests : System.IDisposable
 		Program.Command(string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", s.x, s.y));
 	}
 
-	// A tap on the sprite showing that icon (181 attack, 184 loot, 185 talk on the HUD's action button).
-	static void TapIcon(int icon)
-	{
-		string shot = Screen();
-		Match m = Regex.Match(shot, "sprite icon " + icon + " at (-?\\d+),(-?\\d+) size (\\d+)x(\\d+)");
-		Assert.True(m.Success, "no icon " + icon + " on " + shot);
-		Program.Command("tap " + (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2) + " " + (int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2));
-	}
-
 	// A sideways drag in the camera area turns the view (half a degree a pixel) toward the point; then the joystick
 	// walks there.
 	static void WalkTo(Vector3 to, float near)
@@ -58,13 +50,6 @@ public class AchievementTests : System.IDisposable
 		foreach (string line in File.ReadAllLines(Path.Combine(Play.Repo(), "example", "newgame.txt")))
 			if (line.Trim().Length > 0 && !line.StartsWith("#") && line != "quit") Program.Command(line == "type Rowan" ? "type " + name : line);
 		while (Screen().Contains("\"OK\"")) { Play.Tap("OK"); Program.Command("wait 0.5"); }
-	}
-
-	static void Continue(string run)
-	{
-		Play.Restart(Path.Combine(Path.GetTempPath(), "gametests-" + run));
-		Play.Tap("Continue");
-		Program.Command("wait 3");
 	}
 
 	static string Achv(string category)

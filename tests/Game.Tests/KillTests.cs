@@ -1,3 +1,4 @@
+using static Play;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -19,14 +20,6 @@ public class KillTests
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(world + Vector3.up * 0.5f);
 		Program.Command(string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", s.x, s.y));
-	}
-
-	static void TapIcon(int icon)
-	{
-		string shot = Program.Screenshot();
-		Match m = Regex.Match(shot, "sprite icon " + icon + " at (-?\\d+),(-?\\d+) size (\\d+)x(\\d+)");
-		Assert.True(m.Success, "no icon " + icon + " on " + shot);
-		Program.Command("tap " + (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2) + " " + (int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2));
 	}
 
 	static void Talk(string npc)
@@ -62,10 +55,7 @@ public class KillTests
 	static ActorPlayer Continue(string name)
 	{
 		Program.Command("quit");
-		Play.Restart(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gametests-" + name));
-		Play.Tap("Continue");
-		EngineHost.StepSeconds(2f);
-		return StateMgr.instance.player;
+		return Play.Continue(name);
 	}
 
 	// Q1 from Sufok; the bow and arrows equipped; the lone bandit far from Tamsin shot

@@ -38,6 +38,15 @@ public static class Play
 		return StateMgr.instance.player;
 	}
 
+	/// <summary>The engine starts again on the run folder of Start(name), and Continue loads the autosave.</summary>
+	public static ActorPlayer Continue(string name)
+	{
+		Restart(Path.Combine(Path.GetTempPath(), "gametests-" + name));
+		Tap("Continue");
+		Program.Command("wait 3");
+		return StateMgr.instance.player;
+	}
+
 	public static void Tap(string text)
 	{
 		foreach (GUIText t in Object.FindObjectsOfType(typeof(GUIText)))
@@ -47,5 +56,14 @@ public static class Play
 				return;
 			}
 		Assert.Fail("no text " + text + " on " + Program.Screenshot());
+	}
+
+	/// <summary>A tap on the centre of the sprite showing that icon (e.g. 181 attack, 184 loot, 185 talk on the HUD's action button).</summary>
+	public static void TapIcon(int icon)
+	{
+		string shot = Program.Screenshot();
+		System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(shot, "sprite icon " + icon + " at (-?\\d+),(-?\\d+) size (\\d+)x(\\d+)");
+		Assert.True(m.Success, "no icon " + icon + " on " + shot);
+		Program.Command("tap " + (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2) + " " + (int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2));
 	}
 }

@@ -1,3 +1,4 @@
+using static Play;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -16,14 +17,6 @@ public class QuestTests
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position + Vector3.up);
 		Program.Command(string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", s.x, s.y));
-	}
-
-	static void TapIcon(int icon)
-	{
-		string shot = Screen();
-		Match m = Regex.Match(shot, "sprite icon " + icon + " at (-?\\d+),(-?\\d+) size (\\d+)x(\\d+)");
-		Assert.True(m.Success, "no icon " + icon + " on " + shot);
-		Program.Command("tap " + (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2) + " " + (int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2));
 	}
 
 	// A sideways drag in the camera area turns the view toward the point, then the joystick walks until there;
@@ -63,10 +56,7 @@ public class QuestTests
 	static ActorPlayer Continue(string name)
 	{
 		Program.Command("quit");
-		Play.Restart(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gametests-" + name));
-		Play.Tap("Continue");
-		EngineHost.StepSeconds(2f);
-		return StateMgr.instance.player;
+		return Play.Continue(name);
 	}
 
 	// The journal's quest (Q3) south of Taryn Ridge. The mistake: the old camp entered before the quest was taken

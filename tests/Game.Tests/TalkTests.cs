@@ -1,3 +1,4 @@
+using static Play;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -15,23 +16,7 @@ public class TalkTests
 		Program.Command(string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", s.x, s.y));
 	}
 
-	// A tap on the sprite showing that icon (185 talk, 183 activate on the HUD's action button).
-	static void TapIcon(int icon)
-	{
-		string shot = Screen();
-		Match m = Regex.Match(shot, "sprite icon " + icon + " at (-?\\d+),(-?\\d+) size (\\d+)x(\\d+)");
-		Assert.True(m.Success, "no icon " + icon + " on " + shot);
-		Program.Command("tap " + (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2) + " " + (int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2));
-	}
-
 	// The game again from its autosave (quit saved it).
-	static void Continue(string name)
-	{
-		Play.Restart(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gametests-" + name));
-		Play.Tap("Continue");
-		EngineHost.StepSeconds(2f);
-	}
-
 	static void Accept(string quest)
 	{
 		Play.Tap(quest);
