@@ -302,6 +302,7 @@ public static class Scenes
 		GameObject pool = Make("Pool", p + new Vector3(-12f, -0.2f, 6f), typeof(BoxCollider), typeof(DeepWater));
 		Get<BoxCollider>(pool).isTrigger = true;
 		Get<BoxCollider>(pool).size = new Vector3(6f, 2.4f, 6f);
+		Place<FishingSpot>("Pool Fish", p + new Vector3(-14f, 0f, 4f), null);	// within a pole's reach of the swimmer
 		Waypoint last = null;
 		foreach (Vector3 w in new Vector3[] { new Vector3(1f, 0f, -3f), new Vector3(8f, 0f, -4f), new Vector3(15f, 0f, -4f), new Vector3(20f, 0f, -2f) }) {
 			GameObject go = Make("Waypoint", p + w, typeof(Waypoint));
@@ -415,6 +416,13 @@ public static class Scenes
 		((ZoneInfo)UnityEngine.Object.FindObjectOfType(typeof(ZoneInfo))).mountLevelAllowed = 1;
 		Map("contsouth-topdown", new Rect(p.x - 64f, p.z - 64f, 128f, 128f), new string[] { "Sufok's camp" }, new Vector2[] { new Vector2(268f, 268f) });
 		Place<FishingSpot>("Ridge Pond", p + new Vector3(-6f, 0f, 6f), null).catchItemIds = new string[] { "I531", "I802_wood" };
+		// a shed south of the village, beyond the sight of the lawful (picking its locks is no crime): a chest, a strongbox
+		// beyond a pick lock of skill 1, and a door home
+		LootableChest shed = Place<LootableChest>("Shed Chest", p + new Vector3(8f, 0f, -20f), "RidgeShedChest");
+		shed.lootId = Ids.loot;
+		shed.defaultLockLevel = 1;
+		Place<LootableChest>("Strongbox", p + new Vector3(11f, 0f, -20f), "RidgeStrongbox").defaultLockLevel = 3;
+		Entrance("Shed Door", p + new Vector3(8f, 0f, -24f), "HouseStart", 2, null).targetPos = start;
 	}
 
 	// The template zone behind the Old Cellar door: its name and contents come from the entrance's table.

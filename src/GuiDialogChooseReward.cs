@@ -117,6 +117,7 @@ public class GuiDialogChooseReward : GuiHandler
 		{
 			elemItem[0].m_Sprite.SetToIcon(GuiMgr.ICON_EMPTY_BUTTON);
 			elemItem[0].SetText("(Empty)");
+			elemItem[0].SetData(-1);
 		}
 		
 		if(StateMgr.instance.player.itemInstanceSecondary != null)
@@ -129,6 +130,7 @@ public class GuiDialogChooseReward : GuiHandler
 		{
 			elemItem[1].m_Sprite.SetToIcon(GuiMgr.ICON_EMPTY_BUTTON);
 			elemItem[1].SetText("(Empty)");
+			elemItem[1].SetData(-1);
 		}
 		
 		for(int i=2; i<MAX_ITEMS; i++)
