@@ -37,13 +37,6 @@ public class AchievementTests : System.IDisposable
 		for (int i = 0; i < 30 && Vector3.Distance(to, Player.transform.position) > near; i++) Program.Command("drag 55 55 55 100");
 	}
 
-	static void Talk(string npc)
-	{
-		TapAt(GameObject.Find(npc).transform.position + Vector3.up);
-		TapIcon(185);
-		Program.Command("wait 2");
-	}
-
 	// A new game from example/newgame.txt (from the main menu) with that name typed; the first tips closed.
 	static void NewGame(string name)
 	{

@@ -14,19 +14,11 @@ public class KillTests
 	// Tutorial tips may cover the screen; a player taps their OK.
 	static void Ok() { while (Shows("\"OK\"")) Play.Tap("OK"); }
 
-	static void Next() { Program.Command("tap 240 300"); }
 
 	static void TapAt(Vector3 world)
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(world + Vector3.up * 0.5f);
 		Program.Command(string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", s.x, s.y));
-	}
-
-	static void Talk(string npc)
-	{
-		TapAt(GameObject.Find(npc).transform.position);
-		TapIcon(185);
-		Program.Command("wait 2");
 	}
 
 	static float Turned(float from, float to) { return (to - from + 540f) % 360f - 180f; }

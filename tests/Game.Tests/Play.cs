@@ -58,6 +58,18 @@ public static class Play
 		Assert.Fail("no text " + text + " on " + Program.Screenshot());
 	}
 
+	/// <summary>A tap on the NPC as the camera shows it, then TALK on the action button.</summary>
+	public static void Talk(string npc)
+	{
+		Vector3 s = Camera.main.WorldToScreenPoint(GameObject.Find(npc).transform.position + Vector3.up);
+		Program.Command("tap " + System.Math.Round(s.x) + " " + System.Math.Round(s.y));
+		TapIcon(185);
+		Program.Command("wait 2");
+	}
+
+	/// <summary>A tap on the dialog text goes on to the next line.</summary>
+	public static void Next() { Program.Command("tap 240 300"); }
+
 	/// <summary>A tap on the centre of the sprite showing that icon (e.g. 181 attack, 184 loot, 185 talk on the HUD's action button).</summary>
 	public static void TapIcon(int icon)
 	{

@@ -43,15 +43,6 @@ public class QuestTests
 		return seen;
 	}
 
-	static void Talk(string npc)
-	{
-		TapWorld(npc);
-		TapIcon(185);
-		Program.Command("wait 2");
-	}
-
-	static void Next() { Program.Command("tap 240 300"); }
-
 	// The game again from its autosave (quit saved it).
 	static ActorPlayer Continue(string name)
 	{

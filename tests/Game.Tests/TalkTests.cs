@@ -24,16 +24,6 @@ public class TalkTests
 		Play.Tap("Accept");
 	}
 
-	static void Talk(string npc)
-	{
-		TapWorld(npc);
-		TapIcon(185);
-		Program.Command("wait 2");
-	}
-
-	// A tap on the dialog text goes on to the next line.
-	static void Next() { Program.Command("tap 240 300"); }
-
 	// The greeting, a topic that teaches a recipe, a topic that sells healing (asks first, charges 5 gold each time, refused
 	// without the gold), Bye; the save keeps the recipe and the gold, and the profile's Craft tab lists the recipe.
 	[Fact]
