@@ -397,6 +397,7 @@ namespace UnityEngine
 
 		internal static void Step(float dt)
 		{
+			WWW.Internal_Await(dt);	// the frame takes real time while a request is under way
 			Time.Advance(dt);
 			Input.BeginFrame();
 			RunPendingStarts();

@@ -129,7 +129,12 @@ namespace UnityEngine
 		// OnApplicationPause(paused) to all objects.
 		public static void Pause(bool paused) { Engine.SendToAll("OnApplicationPause", paused, true); }
 
-		// Application.Quit: OnApplicationQuit to all objects.
-		public static void Quit() { Application.Quit(); }
+		// Application.Quit: OnApplicationQuit to all objects; the requests under way finish (up to their timeout)
+		// before the host ends the process.
+		public static void Quit()
+		{
+			Application.Quit();
+			WWW.Internal_AwaitAll();
+		}
 	}
 }

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's WWW and WWWForm: real HTTP through HttpClient in the background. URL host names
 // are mapped to local addresses by the env var UNITY_WWW_HOSTS ("host=127.0.0.1:PORT,..."); any other host that is
-// not localhost/127.0.0.1 fails with "host not reachable" without a network call. Plain stand-in, no drawing.
+// not localhost/127.0.0.1 fails with "host not reachable" without a network call. While a request is under way,
+// each frame waits for it in real time (up to the frame's duration), and quitting lets the requests under
+// way finish, up to their timeout (EngineHost.Quit). Plain stand-in, no drawing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,6 +10,7 @@ using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -15,6 +18,8 @@ namespace UnityEngine
 	public sealed class WWW
 	{
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		static readonly object s_Lock = new object();
+		static int s_Pending;	// requests under way
 
 		volatile bool m_Done;
 		string m_Error;
@@ -44,6 +49,7 @@ namespace UnityEngine
 				body.Headers.ContentType = MediaTypeHeaderValue.Parse((string)form.headers["Content-Type"]);
 				req.Content = body;
 			}
+			lock (s_Lock) s_Pending++;
 			Task.Run(async () => {
 				try {
 					using (HttpResponseMessage res = await s_Client.SendAsync(req)) {
@@ -55,7 +61,23 @@ namespace UnityEngine
 					m_Error = e.Message;
 				}
 				m_Done = true;
+				lock (s_Lock) {
+					s_Pending--;
+					Monitor.PulseAll(s_Lock);
+				}
 			});
+		}
+
+		// While a request is under way: waits that many real seconds, or less if one finishes.
+		internal static void Internal_Await(float seconds)
+		{
+			lock (s_Lock) if (s_Pending > 0) Monitor.Wait(s_Lock, TimeSpan.FromSeconds(seconds));
+		}
+
+		// Until every request under way has its reply or its timeout.
+		internal static void Internal_AwaitAll()
+		{
+			lock (s_Lock) while (s_Pending > 0) Monitor.Wait(s_Lock);
 		}
 
 		void Fail(string message)

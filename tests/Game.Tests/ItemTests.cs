@@ -185,10 +185,10 @@ public class ItemTests
 		Task.Run(() => {
 			using (System.Net.Sockets.TcpClient c = metrics.AcceptTcpClient()) {
 				System.IO.Stream st = c.GetStream();
-				string line = new System.IO.StreamReader(st).ReadLine();
+				System.Threading.Thread.Sleep(300);	// a slow server: the event may be under way at quit
+				logged = new System.IO.StreamReader(st).ReadLine();
 				byte[] ok = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nOK");
 				st.Write(ok, 0, ok.Length);
-				logged = line;
 			}
 		});
 		string hosts = Environment.GetEnvironmentVariable("UNITY_WWW_HOSTS");
@@ -215,7 +215,7 @@ public class ItemTests
 			Assert.True(Shows("(Auto Saved)"));
 			Assert.Equal(700, PlayerPrefs.GetInt("KP", 0));
 			Assert.Equal(1, Count("I664"));
-			for (int i = 0; i < 100 && logged == null; i++) { System.Threading.Thread.Sleep(50); Cmd("wait 0.1"); }	// the reply takes real time
+			Cmd("quit");	// the event under way reaches the server first
 			Assert.Contains("action=log", logged);
 			Assert.Matches("event=I664(,|%2[cC])1", logged);
 

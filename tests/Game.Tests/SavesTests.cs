@@ -199,13 +199,10 @@ public class SavesTests : System.IDisposable
 		Assert.NotNull(StateMgr.instance.player.GetComponent(typeof(GameInputTouchFirstPerson)));
 	}
 
-	// Runs frames, in real time too (the server answers in the background), until the screen shows the text.
-	static void Until(string text)
+	// A wait, as a player's input file would have, then the server's answer is on the screen.
+	static void Answered(string text)
 	{
-		for (int i = 0; i < 300 && !Screen().Contains(text); i++) {
-			Program.Run(0.1f);
-			System.Threading.Thread.Sleep(20);
-		}
+		Program.Command("wait 5");
 		Assert.Contains(text, Screen());
 	}
 
@@ -249,7 +246,7 @@ public class SavesTests : System.IDisposable
 			Play.Tap("[email]");
 			Program.Command("type rowan.mail.example");
 			Play.Tap("Register");
-			Until("\"Registration Failed\"");
+			Answered("\"Registration Failed\"");
 			Assert.Contains("Invalid Email Address", log.ToString());
 			Assert.False(File.Exists(Path.Combine(store, "registrations.txt")));
 			Play.Tap("Return to Menu");
@@ -258,10 +255,10 @@ public class SavesTests : System.IDisposable
 			Play.Tap("rowan.mail.example");
 			Program.Command("type rowan@mail.example");
 			Play.Tap("Register");
-			Until("\"Registration Submitted.\"");
+			Answered("\"Registration Submitted.\"");
 			string pin = File.ReadAllText(Path.Combine(store, "mail.txt")).Trim().Split(' ').Last();
 
-			// the autosave goes up; the local one spoilt, the download brings the cloud's back after the size check
+			// the autosave goes up; in a run folder without saves, the download brings it back after the size check
 			Play.Tap("Return to Menu");
 			Play.Tap("Cloud Storage");
 			Play.Tap("Upload Game To Cloud");
@@ -269,21 +266,25 @@ public class SavesTests : System.IDisposable
 			Play.Tap(" (Auto-Save)");
 			Assert.Contains("Uploading a saved game will overwrite", Screen());
 			Play.Tap("OK");
-			Until("\"Upload Successful\"");
+			Answered("\"Upload Successful\"");
 			Assert.Equal(File.ReadAllBytes(Doc(run, "autosave_player.bin")), File.ReadAllBytes(Path.Combine(store, "rowan%40mail.example.player")));
 			Assert.Equal(File.ReadAllBytes(Doc(run, "autosave_world.bin")), File.ReadAllBytes(Path.Combine(store, "rowan%40mail.example.world")));
 			byte[] cloud = File.ReadAllBytes(Path.Combine(store, "rowan%40mail.example.player"));
-			File.WriteAllBytes(Doc(run, "autosave_player.bin"), new byte[] { 1, 2, 3 });
-			Play.Tap("Return to Menu");
+			Directory.Delete(Path.Combine(run, "Documents"), true);
+			Play.Restart(run);
 			Play.Tap("Cloud Storage");
 			Play.Tap("Download From Cloud");
 			EmailAndPin("rowan@mail.example", pin);
 			Assert.Contains("Downloading a cloud saved game will overwrite", Screen());
 			Play.Tap("OK");
-			Until("\"Download Successful\"");
+			Answered("\"Download Successful\"");
 			Assert.Equal(cloud, File.ReadAllBytes(Doc(run, "autosave_player.bin")));
+			Play.Restart(run);
+			Play.Tap("Continue");
+			Program.Command("wait 3");
+			Assert.Equal("Rowan", StateMgr.instance.player.charName);
 
-			Play.Tap("Return to Menu");
+			Play.Restart(run);
 			Play.Tap("More Games");
 			Assert.Contains("OpenURL: http://studio.example/other-games", log.ToString());
 		}
