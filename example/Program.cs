@@ -7,7 +7,8 @@ using UnityEngine;
 /// <summary>
 /// The engine's and the device's part: loads the first scene (MainMenu), runs the frames and reads commands, one a
 /// line, from a file or standard input:
-///   tap X Y | drag X1 Y1 X2 Y2 [FRAMES (default 5)] | key NAME | type TEXT | wait SECONDS | screen | quit
+///   tap X Y [TAPS (2: a double tap)] | drag X1 Y1 X2 Y2 [FRAMES (default 5)] | key NAME | type TEXT | wait SECONDS |
+///   pause (to the background and back) | screen | quit
 /// Screen positions are pixels with the origin at the lower left, as the touches of the device.
 /// Arguments: [input file] [--run FOLDER (default: current folder)] [--size WIDTHxHEIGHT (default 480x320)]
 /// </summary>
@@ -53,7 +54,7 @@ public static class Program
 		string[] w = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 		switch (w[0]) {
 		case "tap":
-			EngineHost.Tap(F(w[1]), F(w[2]));
+			for (int n = w.Length > 3 ? int.Parse(w[3]) : 1; n > 0; n--) EngineHost.Tap(F(w[1]), F(w[2]));
 			Run(0.5f);
 			break;
 		case "drag":
@@ -62,7 +63,9 @@ public static class Program
 			Run(Math.Max(0.5f, (frames + 6) / 30f));
 			break;
 		case "key":
-			EngineHost.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1]));
+			KeyCode key;
+			if (!Enum.TryParse(w[1], out key)) goto default;
+			EngineHost.Key(key);
 			Run(0.5f);
 			break;
 		case "type":
@@ -74,6 +77,11 @@ public static class Program
 			break;
 		case "screen":
 			Console.Write(Screenshot());
+			break;
+		case "pause":
+			EngineHost.Pause(true);
+			EngineHost.Pause(false);
+			Run(0.5f);
 			break;
 		case "quit":
 			EngineHost.Quit();
@@ -98,7 +106,8 @@ public static class Program
 
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	/// <summary>What a player would see: the visible GUI texts and screen sprites, with their rectangles.</summary>
+	/// <summary>What a player would see: the visible GUI texts and screen sprites, with their rectangles (a run of digit
+	/// sprites as its number), and the world objects a tap can target, at the point to tap.</summary>
 	public static string Screenshot()
 	{
 		List<string> lines = new List<string>();
@@ -107,10 +116,34 @@ public static class Program
 				lines.Add("text \"" + t.text.Replace("\n", "\\n") + "\" " + R(t.GetScreenRect()));
 		foreach (SpriteManager sm in UnityEngine.Object.FindObjectsOfType(typeof(SpriteManager))) {
 			if (sm.meshRenderer != null && !sm.meshRenderer.enabled) continue;
-			foreach (Sprite s in sm.sprites)
-				if (!s.hidden && s.client == null && s.color.a > 0f && s.width > 0f && s.height > 0f)
-					lines.Add("sprite " + (s.iconId >= 0 ? "icon " + s.iconId + " " : "") + R(new Rect(s.m_screenPos.x, s.m_screenPos.y, s.width, s.height)) + " (" + sm.name + ")");
+			Sprite first = null, last = null;
+			string number = "";
+			foreach (Sprite s in sm.sprites) {
+				if (s.hidden || (s.client != null && sm.camera2D == null) || s.color.a <= 0f || s.width <= 0f || s.height <= 0f) continue;
+				if (s.digit >= 0 && s.digit != 10) {
+					// a digit next to the last one on the same line goes on the same number
+					if (last == null || s.m_screenPos.y != last.m_screenPos.y || Math.Abs(s.m_screenPos.x - last.m_screenPos.x - last.width) > 0.5f) {
+						first = s;
+						number = "";
+						lines.Add("");
+					}
+					number += "0123456789 +-%/"[s.digit];
+					last = s;
+					lines[lines.Count - 1] = "number \"" + number + "\" " + R(new Rect(first.m_screenPos.x, first.m_screenPos.y, s.m_screenPos.x + s.width - first.m_screenPos.x, s.height)) + " (" + sm.name + ")";
+					continue;
+				}
+				last = null;
+				if (s.digit == 10) continue;
+				lines.Add((s.msgOffset >= 0 ? "message strip " + s.msgOffset + " span " + s.msgSpan + " " : "sprite " + (s.iconId >= 0 ? "icon " + s.iconId + " " : ""))
+					+ R(new Rect(s.m_screenPos.x, s.m_screenPos.y, s.width, s.height)) + (s.client != null ? " turned " + (int)Math.Round(s.clientTransform.eulerAngles.z) : "") + " (" + sm.name + ")");
+			}
 		}
+		if (Camera.main != null && StateMgr.instance != null && StateMgr.instance.player != null)
+			foreach (TargetInfo info in StateMgr.instance.player.listTargets) {
+				Vector3 v = Camera.main.WorldToScreenPoint(info.myCollider.bounds.center);
+				if (!info.isPlayer() && v.z > 0f && v.x >= 0f && v.x < Screen.width && v.y >= 0f && v.y < Screen.height)
+					lines.Add(string.Format(CultureInfo.InvariantCulture, "object \"{0}\" at {1:0},{2:0}", info.targetName, v.x, v.y));
+			}
 		return "screen of " + Application.loadedLevelName + ", " + Screen.width + "x" + Screen.height + ":\n  " + string.Join("\n  ", lines) + "\n";
 	}
 

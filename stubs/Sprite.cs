@@ -1,6 +1,7 @@
 // Stand-in for the Sprite class of the customised community SpriteManager script: one quad's worth of data
 // (screen position and size, or world size for sprites that follow a client object; atlas rectangle as UVs;
-// colour; hidden flag; icon id). Only SpriteManager creates them. See SpriteManager.cs for the atlas layout.
+// colour; hidden flag; icon id; the digit cell or message strip it shows, for a host to read). Only SpriteManager
+// creates them. See SpriteManager.cs for the atlas layout.
 using UnityEngine;
 
 public class Sprite
@@ -14,6 +15,9 @@ public class Sprite
 	public Color color = Color.white;
 	public bool hidden;
 	public int iconId;
+	public int digit = -1;			// digit cell shown (SetToDigit: 0-9, 10 blank, 11 '+', 12 '-', 13 '%', 14 '/'), else -1
+	public int msgOffset = -1;		// message strip shown (SetToMsg), else -1
+	public int msgSpan;
 	public Transform clientTransform;
 	private GameObject m_client;
 
@@ -73,16 +77,22 @@ public class Sprite
 
 	public void SetToIcon(int iconId) {
 		this.iconId = iconId;
+		digit = msgOffset = -1;
 		int col = iconId % SpriteManager.ICONS_PER_ROW;
 		int row = iconId / SpriteManager.ICONS_PER_ROW;
 		SetAtlasRect(col * SpriteManager.ICON_CELL, row * SpriteManager.ICON_CELL, SpriteManager.ICON_CELL, SpriteManager.ICON_CELL);
 	}
 
 	public void SetToDigit(int digit) {
+		this.digit = digit;
+		msgOffset = -1;
 		SetAtlasRect(digit * SpriteManager.DIGIT_WIDTH, SpriteManager.TEXT_ROW_Y, SpriteManager.DIGIT_WIDTH, SpriteManager.DIGIT_HEIGHT);
 	}
 
 	public void SetToMsg(int msgOffset, int span) {
+		this.msgOffset = msgOffset;
+		msgSpan = span;
+		digit = -1;
 		float x = msgOffset * SpriteManager.MSG_CELL;
 		float w = Mathf.Min(span * SpriteManager.MSG_CELL, SpriteManager.ATLAS_SIZE - x);
 		SetAtlasRect(x, SpriteManager.TEXT_ROW_Y, w, SpriteManager.MSG_HEIGHT);

@@ -24,8 +24,7 @@ public class CombatTests
 		Vector3 s = Camera.main.WorldToScreenPoint(from + d.normalized * 25f + new Vector3(0f, world.y - from.y, 0f));
 		Assert.InRange(s.x, 0f, 480f);
 		Assert.InRange(s.y, 100f, 320f);
-		EngineHost.Tap(s.x, s.y);
-		EngineHost.Tap(s.x, s.y);
+		Program.Command("tap " + (int)s.x + " " + (int)s.y + " 2");
 	}
 
 	static void RunUntil(System.Func<bool> done, float seconds)
@@ -37,18 +36,6 @@ public class CombatTests
 	static float Turned(float from, float to) { return (to - from + 540f) % 360f - 180f; }
 
 	static ActorNPC Npc(string id) { return StateMgr.instance.npcListAll.Cast<ActorNPC>().First(n => n.npc.id == id && !n.isDead); }
-
-	// The numbers floating over the actors (sprite digits of the damage texts), e.g. "-3".
-	static string Numbers()
-	{
-		float w = 12f / 1024f;	// a digit cell of the sprite atlas
-		string s = "";
-		foreach (Sprite d in Hud.GetComponent<SpriteManager>().sprites.Where(d => !d.hidden && Mathf.Abs(d.uvDimensions.x - w) < 1e-4f).OrderBy(d => d.m_screenPos.x)) {
-			int n = (int)System.Math.Round(d.lowerLeftUV.x / w);
-			s += n < 10 ? n.ToString() : n == 11 ? " +" : n == 12 ? " -" : "";
-		}
-		return s;
-	}
 
 	[Fact]
 	public void MoveLookClimbAndSwim()
@@ -94,9 +81,8 @@ public class CombatTests
 
 		// a double tap on the sky walks nowhere (no ground under the touch)
 		before = p.transform.position;
-		EngineHost.Tap(240, 310);
-		EngineHost.Tap(240, 310);
-		Program.Run(1f);
+		Program.Command("tap 240 310 2");
+		Program.Run(0.5f);
 		Assert.Equal(before, p.transform.position);
 		// a double tap on the floor walks there: into the pool, where the player swims and the camera goes under
 		Transform pool = GameObject.Find("Pool").transform;
@@ -160,14 +146,14 @@ public class CombatTests
 		Assert.True(minZ < spawnZ - 3f);
 		// the fight: each tap on ATTACK swings; the numbers float over the actors. Unarmed (a new ranger has no
 		// weapon in hand yet) against the bandit and its mate, the player loses and dies.
-		string seen = "";
+		bool hurt = false;
 		for (int i = 0; i < 900 && !p.isDead; i++) {
 			if (i % 15 == 0) EngineHost.Tap(415, 30);
 			Program.Run(1 / 30f);
-			seen += Numbers();
+			hurt |= Program.Screenshot().Contains("number \"-");
 		}
 		Assert.True(b.playerDamage > 0);
-		Assert.Contains(" -", seen);
+		Assert.True(hurt);
 		Assert.True(p.isDead);
 		Assert.True(Shows("You are dead."));
 		Assert.Equal(0, p.xp);

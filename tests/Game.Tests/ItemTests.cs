@@ -22,19 +22,12 @@ public class ItemTests
 
 	static int Count(string itemId) { return P.inventory.getTotalItemQuantity(itemId); }
 
-	// Taps a world object where the camera draws it, then the context button.
+	// Taps a world object where the screen lists it, then the context button.
 	static void Use(string targetName)
 	{
-		foreach (TargetInfo t in P.listTargets)
-			if (t.targetName == targetName) {
-				Vector3 v = Camera.main.WorldToScreenPoint(t.t.position);
-				Assert.True(v.z > 0 && v.x > 0 && v.x < 480 && v.y > 0 && v.y < 320, targetName + " off screen " + v);
-				Cmd("tap " + (int)v.x + " " + (int)v.y);
-				Assert.Equal(targetName, P.targetInfo.targetName);
-				Cmd("tap 415 30");
-				return;
-			}
-		Assert.Fail("no target " + targetName);
+		Play.TapObject(targetName);
+		Assert.Equal(targetName, P.targetInfo.targetName);
+		Cmd("tap 415 30");
 	}
 
 	[Fact]
@@ -56,6 +49,7 @@ public class ItemTests
 		Cmd("tap 240 160");
 		Ok();
 		Play.Tap("Trade");
+		Assert.Contains("number \"20\" at 400,12", Program.Screenshot());	// the gold
 		Cmd("tap 77 139");	// Iron Key, 30 gold each, two of them
 		Assert.True(Shows("Cost: 30 gold each"));
 		Play.Tap("Buy Stack");
@@ -74,6 +68,7 @@ public class ItemTests
 		Play.Tap("OK");
 		Assert.Equal(60, Count("I16_wooden_arrow"));
 		Assert.Equal(36, P.inventory.gold);
+		Assert.Contains("number \"36\" at 334,20", Program.Screenshot());
 		Cmd("tap 73 295");
 		Cmd("tap 77 139");
 		Play.Tap("Buy");

@@ -58,11 +58,19 @@ public static class Play
 		Assert.Fail("no text " + text + " on " + Program.Screenshot());
 	}
 
-	/// <summary>A tap on the NPC as the camera shows it, then TALK on the action button.</summary>
+	/// <summary>A tap on the world object at the point the screen lists for it.</summary>
+	public static void TapObject(string name)
+	{
+		string shot = Program.Screenshot();
+		System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(shot, "object \"" + name + "\" at (\\d+),(\\d+)");
+		Assert.True(m.Success, "no object " + name + " on " + shot);
+		Program.Command("tap " + m.Groups[1].Value + " " + m.Groups[2].Value);
+	}
+
+	/// <summary>A tap on the NPC where the screen lists it, then TALK on the action button.</summary>
 	public static void Talk(string npc)
 	{
-		Vector3 s = Camera.main.WorldToScreenPoint(GameObject.Find(npc).transform.position + Vector3.up);
-		Program.Command("tap " + System.Math.Round(s.x) + " " + System.Math.Round(s.y));
+		TapObject(npc);
 		TapIcon(185);
 		Program.Command("wait 2");
 	}

@@ -1,5 +1,4 @@
 using static Play;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -12,12 +11,6 @@ public class QuestTests
 	static string Screen() { return Program.Screenshot(); }
 	static bool Shows(string text) { return Screen().Contains(text); }
 	static void Ok() { while (Shows("\"OK\"")) Play.Tap("OK"); }
-
-	static void TapWorld(string name)
-	{
-		Vector3 s = Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position + Vector3.up);
-		Program.Command(string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", s.x, s.y));
-	}
 
 	// A sideways drag in the camera area turns the view toward the point, then the joystick walks until there;
 	// returns what the screen showed on the way.
@@ -75,7 +68,7 @@ public class QuestTests
 		Assert.True(p.attPointsToSpend == 0 && p.abilityMgr.pointsToSpend == 1 && p.abilityMgr.hasAbility("A704_stealth"));
 		Program.Command("tap 25 295");
 		WalkTo(GameObject.Find("Taryn Ridge").transform.position, 2f);
-		TapWorld("Taryn Ridge");
+		TapObject("Taryn Ridge");
 		TapIcon(183);
 		Program.Command("wait 3");
 		Assert.Equal(Scenes.zone2, Application.loadedLevelName);

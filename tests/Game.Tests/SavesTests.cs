@@ -113,7 +113,7 @@ public class SavesTests : System.IDisposable
 		Tips();
 		File.Delete(world);
 		File.Delete(player);
-		EngineHost.Pause(true);
+		Program.Command("pause");
 		Assert.True(File.Exists(world) && File.Exists(player));
 
 		// killed by a bandit: the system menu opens on it, without Save Game and Options

@@ -24,6 +24,15 @@ public class StartTests : System.IDisposable
 		Assert.True(GameDataMgr.instance.isGameDataLoaded());
 
 		Play.NewGame("start");
+		string shot = Program.Screenshot();
+		foreach (string o in new[] { "Tamsin", "Sufok", "Work Table" }) Assert.Matches("object \"" + o + "\" at \\d+,\\d+\n", shot);
+		// a key the engine does not know is answered as an unknown command, and play goes on
+		TextWriter console = System.Console.Out;
+		StringWriter said = new StringWriter();
+		System.Console.SetOut(said);
+		Assert.True(Program.Command("key Return"));
+		System.Console.SetOut(console);
+		Assert.Contains("unknown command: key Return", said.ToString());
 		Assert.True(File.Exists(Path.Combine(run, "Documents", "autosave_world.bin")));
 		Assert.Equal("HouseStart", Application.loadedLevelName);
 		ActorPlayer player = StateMgr.instance.player;

@@ -1,5 +1,4 @@
 using static Play;
-using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -8,13 +7,6 @@ using Xunit;
 public class TalkTests
 {
 	static string Screen() { return Program.Screenshot(); }
-
-	// A tap on the object as the camera shows it (the player targets what is touched).
-	static void TapWorld(string name)
-	{
-		Vector3 s = Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position + Vector3.up);
-		Program.Command(string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", s.x, s.y));
-	}
 
 	// The game again from its autosave (quit saved it).
 	static void Accept(string quest)
@@ -161,7 +153,7 @@ public class TalkTests
 		Assert.True(player.questMgr.isActive("Q3_old_camp"));
 		Play.Tap("Done");
 		TapIcon(151);
-		TapWorld("Work Table");
+		TapObject("Work Table");
 		for (int wood = 3; wood >= 1; wood -= 2) {
 			TapIcon(183);
 			string shot = Screen();

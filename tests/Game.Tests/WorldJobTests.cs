@@ -232,12 +232,9 @@ public class WorldJobTests
 		// the map: the player's arrow and five labels (two of MapLabels, three entrances)
 		Profile(5);
 		string map = Screen();
-		Sprite arrow = null;	// drawn turned with the map (Screenshot leaves out sprites with a client)
-		foreach (SpriteManager sm in UnityEngine.Object.FindObjectsOfType(typeof(SpriteManager)))
-			foreach (Sprite sp in sm.sprites)
-				if (sp.client != null && sp.client.name == "MapRotation" && !sp.hidden) arrow = sp;
-		Assert.NotNull(arrow);
-		Assert.Equal(StateMgr.instance.getZoneInfo().getMapCoordinates(P.transform.position), arrow.m_screenPos);
+		Vector2 at = StateMgr.instance.getZoneInfo().getMapCoordinates(P.transform.position);
+		float dir = StateMgr.instance.getZoneInfo().getMapDirection(P.transform.eulerAngles);
+		Assert.Contains(string.Format("sprite icon 170 at {0:0},{1:0} size 50x50 turned {2:0} ", at.x, at.y, (dir % 360 + 360) % 360), map);
 		Assert.Equal(5, System.Text.RegularExpressions.Regex.Matches(map, "icon 385 at [^\n]* size 36x36").Count);
 		Profile(0);
 		// a zone change and back: the gates and the secret door keep their state, the gate switch (kept for the visit only) not
