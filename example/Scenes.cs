@@ -277,9 +277,10 @@ public static class Scenes
 		sds.objTransformSwitched = switched;
 		sds.objSecretDoor = door;
 		Place<FishingSpot>("FishingSpot", p + new Vector3(0f, 0f, 8f), null);
-		// the quest giver beside the merchant (his own spawn stays in Taryn Ridge), and a work table
+		// the quest giver beside the merchant (his own spawn stays in Taryn Ridge), a work table, and a cooking fire by the pond
 		Spawn(Ids.sufok, p + new Vector3(-2f, 0f, 5f));
 		Place<CraftStation>("Work Table", p + new Vector3(-1.5f, 0f, 2f), null).craftStation = Recipe.CRAFT_STATION_TYPE_WORK_TABLE;
+		Place<CraftStation>("Cooking Fire", p + new Vector3(2f, 0f, 7.5f), null).craftStation = Recipe.CRAFT_STATION_TYPE_COOKING_FIRE;
 		// a horse on a short track (a horse without one is saved as the player's mount and comes back from the save)
 		GameObject trackEnd = Make("HorseTrackEnd", p + new Vector3(4f, 0f, 14f), typeof(TrackNode));
 		GameObject track = Make("HorseTrack", p + new Vector3(4f, 0f, 6f), typeof(TrackNode));
@@ -395,6 +396,11 @@ public static class Scenes
 		GameObject ball = Make("BallTrap", p + new Vector3(12f, 3f, -4f), typeof(SphereCollider), typeof(Rigidbody), typeof(Persister), typeof(BallTrap));
 		Get<Rigidbody>(ball).isKinematic = true;
 		Get<Persister>(ball).persistId = "HouseStartBallTrap";
+		// the tripwire below it: the player walking through releases the ball (PhysicsSwitch)
+		GameObject wire = Make("Tripwire", p + new Vector3(12f, 0f, -4f), typeof(BoxCollider), typeof(PhysicsSwitch));
+		Get<BoxCollider>(wire).isTrigger = true;
+		Get<BoxCollider>(wire).size = new Vector3(0.5f, 1f, 3f);
+		Get<PhysicsSwitch>(wire).gameObj = ball;
 		// a teleporter stone that sends whoever steps on it to the pond
 		GameObject tp = Make("Teleporter", p + new Vector3(-8f, 0f, -4f), typeof(BoxCollider), typeof(Teleporter));
 		Get<BoxCollider>(tp).isTrigger = true;
@@ -421,7 +427,9 @@ public static class Scenes
 		LootableChest shed = Place<LootableChest>("Shed Chest", p + new Vector3(8f, 0f, -20f), "RidgeShedChest");
 		shed.lootId = Ids.loot;
 		shed.defaultLockLevel = 1;
-		Place<LootableChest>("Strongbox", p + new Vector3(11f, 0f, -20f), "RidgeStrongbox").defaultLockLevel = 3;
+		LootableChest box = Place<LootableChest>("Strongbox", p + new Vector3(11f, 0f, -20f), "RidgeStrongbox");
+		box.lootId = "L10_strongbox";
+		box.defaultLockLevel = 3;
 		Entrance("Shed Door", p + new Vector3(8f, 0f, -24f), "HouseStart", 2, null).targetPos = start;
 	}
 

@@ -9,8 +9,8 @@
 // - Triggers: each frame (Physics.Internal_Step, called by the core) every enabled collider on an active object is
 //   paired with every other one on another object when at least one of the two is a trigger and their boxes
 //   overlap; both objects get OnTriggerEnter(other) the first frame, OnTriggerStay while it lasts and OnTriggerExit
-//   when the boxes part or one collider is destroyed, disabled or deactivated. Unity's rule that one of the two
-//   needs a Rigidbody or CharacterController is NOT applied, so scenes work without extra bodies.
+//   when the boxes part or one collider is disabled or deactivated (none when one is destroyed). Unity's rule that
+//   one of the two needs a Rigidbody or CharacterController is NOT applied, so scenes work without extra bodies.
 // - CharacterController.Move moves the transform by the motion with no collisions. Ground is the height the
 //   object stood at when a Move began after the object was placed by other code (or on its first Move); a
 //   downward motion stops there and reports CollisionFlags.Below (isGrounded). Rising is free, so a jump or
@@ -383,7 +383,7 @@ namespace UnityEngine
 				Send(b, message, a);
 			}
 			foreach (KeyValuePair<long, Collider[]> p in before) {
-				if (now.ContainsKey(p.Key)) continue;
+				if (now.ContainsKey(p.Key) || p.Value[0] == null || p.Value[1] == null) continue;
 				Send(p.Value[0], "OnTriggerExit", p.Value[1]);
 				Send(p.Value[1], "OnTriggerExit", p.Value[0]);
 			}

@@ -133,6 +133,12 @@ public class ItemTests
 		Assert.Equal("I812_rune_strength", P.inventory.slot[Item.EQUIP_SLOT_PRIMARY].itemInstance.runeItemId);
 		Assert.Equal(0, Count("I812_rune_strength"));
 		Assert.Equal(str + 2, P.getCurrentAtt(ActorBase.ATT_STRENGTH));
+		Cmd("tap 35 135");	// the runed bow off takes its bonus away, on again gives it once
+		Play.Tap("Bag");
+		Assert.Equal(str, P.getCurrentAtt(ActorBase.ATT_STRENGTH));
+		Cmd("tap 350 241");
+		Play.Tap("Equip");
+		Assert.Equal(str + 2, P.getCurrentAtt(ActorBase.ATT_STRENGTH));
 		Cmd("tap 55 187");	// the shirt: unequip into the bag
 		Play.Tap("Bag");
 		Assert.True(P.inventory.slot[Item.EQUIP_SLOT_CHEST].isEmpty);

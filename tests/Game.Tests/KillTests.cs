@@ -51,8 +51,9 @@ public class KillTests
 	}
 
 	// Q1 from Sufok; the bow and arrows equipped; the lone bandit far from Tamsin shot
-	// dead: XP, level 2, kill credit; its loot: the badge (quest credit), gold, the rest; Q1 completed at Sufok, the reward
-	// chosen (cancelling the choice completes nothing): gold, XP, lawful standing and its title; the save keeps it all.
+	// dead: XP, level 2, kill credit; its loot: the badge (quest credit), gold, the rest; the body's removal; Q1 completed
+	// at Sufok, the reward chosen (cancelling the choice completes nothing): gold, XP, lawful standing and its title; the
+	// save keeps it all.
 	[Fact]
 	public void KillLootAndBanditTrouble()
 	{
@@ -109,6 +110,14 @@ public class KillTests
 		Play.Tap("Take All");
 		Assert.Equal(3, p.inventory.getTotalItemQuantity("I800_health_potion"));
 		Assert.True(Shows("Bandit Trouble\\n*Find Bandit Badge (1 / 1)"));
+		// the looted body is removed in its time (60 ticks after the death), and nothing throws
+		System.IO.TextWriter console = System.Console.Out;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetOut(log);
+		try { for (int i = 0; i < 150 && b != null; i++) Program.Command("wait 1"); }
+		finally { System.Console.SetOut(console); }
+		Assert.True(b == null);
+		Assert.DoesNotContain("Exception", log.ToString());
 
 		// back to Sufok: Complete asks for a reward; cancelled, nothing is given; then the sword
 		WalkTo(GameObject.Find("Sufok").transform.position, 4f);

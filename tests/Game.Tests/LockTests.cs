@@ -4,7 +4,8 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Pick Lock on a chest and a zone entrance, fishing refused while swimming, a poisoned weapon's hit: from a new game in HouseStart.
+// Pick Lock on a chest and a zone entrance, fishing refused while swimming, a poisoned weapon's hit, stealth: from a new
+// game in HouseStart.
 public class LockTests
 {
 	static bool Shows(string text) { return Program.Screenshot().Contains(text); }
@@ -113,6 +114,9 @@ public class LockTests
 		Cmd("wait 6");
 		Assert.Equal(Scenes.zone2, Application.loadedLevelName);
 		while (StateMgr.instance.cutSceneActive) Cmd("tap 240 160");
+		Inventory box = GameObject.Find("Strongbox").GetComponent<LootableChest>().inventory;
+		Assert.Equal(1, box.getTotalItemQuantity("I818_silver_ring"));	// L10_strongbox
+		Assert.InRange(box.gold, 30, 50);
 		WalkTo("Shed Chest", 2.5f);
 		Slot(3);
 		Cmd("wait 1.5");
@@ -191,5 +195,26 @@ public class LockTests
 		while (StateMgr.instance.gameTick == tick) Program.Run(1 / 30f);
 		Assert.True(Vector3.Distance(b.transform.position, p.transform.position) > 2.5f);
 		Assert.Equal(hp - 2, b.currentHealth);	// E14: 2 a tick
+	}
+
+	// Stealth trained at level 2: stealthed, the player stands among the bandits unseen (no spot check succeeds with
+	// these rolls); stealth off, they attack.
+	[Fact]
+	public void StealthHidesFromTheBandits()
+	{
+		ActorPlayer p = Trained("lock-stealth", 385, 201);
+		Slot(3);
+		Cmd("wait 1");
+		Assert.True(p.isStealthed());
+		ActorNPC[] bandits = StateMgr.instance.npcListAll.Cast<ActorNPC>().Where(n => n.npc.id == "N1_bandit").OrderBy(n => Vector3.Distance(n.transform.position, p.transform.position)).ToArray();
+		Random.seed = 3;
+		Walk(bandits[0].name, 5f);
+		Cmd("wait 6");
+		Assert.True(p.isStealthed());
+		Assert.DoesNotContain(bandits, b => b.isAggro);
+		Slot(3);
+		Cmd("wait 3");
+		Assert.False(p.isStealthed());
+		Assert.Contains(bandits, b => b.isAggro);
 	}
 }

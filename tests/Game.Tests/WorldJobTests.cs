@@ -254,6 +254,10 @@ public class WorldJobTests
 		WalkTo("GateSwitch", 3f);
 		Use("GateSwitch");
 		Program.Command("wait 2");
+		// walking through the tripwire releases the ball trap
+		Assert.True(Obj<Rigidbody>("BallTrap").isKinematic);
+		WalkTo("Tripwire", 0.7f);
+		Assert.False(Obj<Rigidbody>("BallTrap").isKinematic);
 		// a save (quit autosaves) and Continue: all of it back
 		Program.Command("quit");
 		Play.Restart(run);
@@ -261,7 +265,7 @@ public class WorldJobTests
 		Program.Command("wait 3");
 		Assert.Equal("HouseStart", Application.loadedLevelName);
 		AssertWorldState(false, true);
-		Assert.True(Obj<Rigidbody>("BallTrap").isKinematic);
+		Assert.False(Obj<Rigidbody>("BallTrap").isKinematic);
 		// waiting is refused in combat (the bandit)
 		for (int i = 0; i < 40 && !P.isInCombat(); i++) {
 			Vector3 d = Flat(GameObject.Find("SpawnPoint " + Scenes.Ids.hostile).transform.position - P.transform.position), f = Flat(Camera.main.transform.forward), r = new Vector3(f.z, 0f, -f.x);
@@ -328,6 +332,7 @@ public class WorldJobTests
 		Assert.Equal(ActorBase.STATE_RIDING, P.moveState);
 	}
 
+	// A trout from the pond, cooked at the fire (Tamsin's recipe), and wood from Ridge Pond.
 	[Fact]
 	public void Fishing()
 	{
@@ -347,5 +352,34 @@ public class WorldJobTests
 		Program.Command("wait 1");
 		See("You caught Trout");
 		Assert.True(P.inventory.hasItem("I531"));
+		// Tamsin teaches Cooked Trout; the cooking fire cooks the trout, then finds none left
+		WalkTo("Tamsin", 3f);
+		Use("Tamsin");
+		Program.Command("wait 2");
+		Play.Tap("Cooking");
+		Play.Next();
+		Play.Tap("Bye");
+		for (int i = 0; i < 2; i++) {
+			WalkTo("Cooking Fire", 3f);
+			Use("Cooking Fire");
+			Play.Tap("Cooked Trout");
+			Program.Command("wait 3");
+			See(i == 0 ? "You crafted a Cooked Trout" : "You are missing some ingredients.");
+		}
+		Assert.Equal(1, P.inventory.getTotalItemQuantity("I813_cooked_trout"));
+		Assert.False(P.inventory.hasItem("I531"));
+		// Ridge Pond in Taryn Ridge: a catch of wood is reeled in like a fish
+		WalkTo("Taryn Ridge", 3f);
+		Use("Taryn Ridge");
+		Program.Command("wait 6");
+		while (StateMgr.instance.cutSceneActive) Program.Command("tap 240 160");
+		WalkTo("Ridge Pond", 4f);
+		UnityEngine.Random.seed = 3;	// the catch: wood
+		Use("Ridge Pond");
+		for (int i = 0; i < 40 && !Screen().Contains("Your line moves gently"); i++) Program.Command("wait 0.2");
+		Program.Command("tap 415 30");
+		Program.Command("wait 1");
+		See("You caught Wood");
+		Assert.Equal(1, P.inventory.getTotalItemQuantity("I802_wood"));
 	}
 }
