@@ -203,12 +203,7 @@ public class AbilityTests
 		Assert.True(bar.m_ScreenPos.y > -5f);
 
 		// the autosave holds the level, points, skills and links
-		string run = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gametests-abilities-train");
-		Program.Command("quit");
-		Play.Restart(run);
-		Play.Tap("Continue");
-		Program.Command("wait 3");
-		p = StateMgr.instance.player;
+		p = Play.Continue("abilities-train");
 		Assert.Equal(3, p.level);
 		Assert.Equal(str + 1, p.attBase[ActorBase.ATT_STRENGTH]);
 		Assert.Equal(0, p.attPointsToSpend + p.abilityMgr.pointsToSpend);

@@ -117,7 +117,6 @@ public class AchievementTests : System.IDisposable
 		Assert.Contains(general, Achv("General"));
 		Assert.Contains("Find Sufok \\nBandit Trouble \\n", Achv("Quests"));
 		Assert.Contains("\"Friend of the Realm\\n\"", Achv("Titles"));
-		Program.Command("quit");
 
 		Continue("achv");
 		Assert.Equal(10, Player.factionMgr.getFactionValue("F2_lawful"));
@@ -163,7 +162,6 @@ public class AchievementTests : System.IDisposable
 		Play.Tap("OK");
 		Program.Command("tap 25 295");
 		Assert.Contains("The Old Camp \\n", Achv("Quests"));
-		Program.Command("quit");
 
 		GuiOverlayAbilityGroups.testBuild = false;
 		Continue("achv-cmtest");

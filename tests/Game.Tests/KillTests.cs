@@ -44,12 +44,6 @@ public class KillTests
 		Assert.InRange(Vector3.Distance(to, p.position), 0f, near);
 	}
 
-	static ActorPlayer Continue(string name)
-	{
-		Program.Command("quit");
-		return Play.Continue(name);
-	}
-
 	// Q1 from Sufok; the bow and arrows equipped; the lone bandit far from Tamsin shot
 	// dead: XP, level 2, kill credit; its loot: the badge (quest credit), gold, the rest; the body's removal; Q1 completed
 	// at Sufok, the reward chosen (cancelling the choice completes nothing): gold, XP, lawful standing and its title; the

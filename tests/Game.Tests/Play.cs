@@ -38,9 +38,10 @@ public static class Play
 		return StateMgr.instance.player;
 	}
 
-	/// <summary>The engine starts again on the run folder of Start(name), and Continue loads the autosave.</summary>
+	/// <summary>Quit (it autosaves), the engine starts again on the run folder of Start(name), and Continue loads the autosave.</summary>
 	public static ActorPlayer Continue(string name)
 	{
+		Program.Command("quit");
 		Restart(Path.Combine(Path.GetTempPath(), "gametests-" + name));
 		Tap("Continue");
 		Program.Command("wait 3");

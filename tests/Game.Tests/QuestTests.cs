@@ -36,13 +36,6 @@ public class QuestTests
 		return seen;
 	}
 
-	// The game again from its autosave (quit saved it).
-	static ActorPlayer Continue(string name)
-	{
-		Program.Command("quit");
-		return Play.Continue(name);
-	}
-
 	// The journal's quest (Q3) south of Taryn Ridge. The mistake: the old camp entered before the quest was taken
 	// shows its name but sets no flag. Brannoc, hired, resets the attributes and skills the player spent at level 3
 	// and follows the player into the camp: its zone sets the game flag as the player enters, its location flags

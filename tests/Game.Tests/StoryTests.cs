@@ -137,11 +137,8 @@ public class StoryTests : System.IDisposable
 		Assert.True(player.abilityMgr.hasAbility("A53"));
 		Assert.Equal("A53", player.actionLinks[4].abilityInstance.ability.id);
 		Assert.NotNull(StateMgr.instance.getGuiOverlayGame().getGuiMgr().getGroup(GuiOverlayItemBrowser.GROUP_ID));
-		Program.Command("quit");
 		GuiOverlayAbilityGroups.testBuild = false;
-		Play.Restart(Path.Combine(Path.GetTempPath(), "gametests-story-cmtest"));
-		Play.Tap("Continue");
-		Program.Command("wait 3");
+		Play.Continue("story-cmtest");
 		Assert.True(GuiOverlayAbilityGroups.testBuild);
 		Assert.True(StateMgr.instance.player.abilityMgr.hasAbility("A53"));
 	}

@@ -46,7 +46,6 @@ public class TalkTests
 		Play.Tap("Bye");
 		Assert.Contains("\"Tamsin\"", Screen());
 		Assert.False(StateMgr.instance.cutSceneActive);
-		Program.Command("quit");
 
 		Continue("talk");
 		player = StateMgr.instance.player;
@@ -122,7 +121,6 @@ public class TalkTests
 		Assert.Equal(75, player.xp);
 		Assert.Equal(1, player.inventory.getTotalItemQuantity("I815_letter"));
 		Play.Tap("Bye");
-		Program.Command("quit");
 
 		Continue("quests");
 		player = StateMgr.instance.player;
@@ -169,7 +167,6 @@ public class TalkTests
 		Program.Command("wait 3");
 		Assert.Contains("You are missing some ingredients.", Screen());
 		Assert.Equal(1, player.inventory.getTotalItemQuantity("I802_wood"));
-		Program.Command("quit");
 
 		Continue("craft");
 		player = StateMgr.instance.player;

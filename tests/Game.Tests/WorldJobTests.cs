@@ -203,7 +203,6 @@ public class WorldJobTests
 	public void WorldObjectsAndMap()
 	{
 		Play.NewGame("worldjobs-objects");
-		string run = Path.Combine(Path.GetTempPath(), "gametests-worldjobs-objects");
 		// the iron gate without its key, then with it
 		WalkTo("Iron Gate", 3f);
 		Use("Iron Gate");
@@ -256,10 +255,7 @@ public class WorldJobTests
 		WalkTo("Tripwire", 0.7f);
 		Assert.False(Obj<Rigidbody>("BallTrap").isKinematic);
 		// a save (quit autosaves) and Continue: all of it back
-		Program.Command("quit");
-		Play.Restart(run);
-		Play.Tap("Continue");
-		Program.Command("wait 3");
+		Play.Continue("worldjobs-objects");
 		Assert.Equal("HouseStart", Application.loadedLevelName);
 		AssertWorldState(false, true);
 		Assert.False(Obj<Rigidbody>("BallTrap").isKinematic);
@@ -279,7 +275,6 @@ public class WorldJobTests
 	public void Mounts()
 	{
 		Play.NewGame("worldjobs-mounts");
-		string run = Path.Combine(Path.GetTempPath(), "gametests-worldjobs-mounts");
 		TakeSupplies();
 		// the whistle is refused indoors (the house allows no mount)
 		Link(44);
@@ -318,10 +313,7 @@ public class WorldJobTests
 		for (int i = 0; i < 4; i++) Program.Command("drag 55 55 55 80");
 		Assert.True(Vector3.Distance(from, P.transform.position) > 2f);
 		// saved while ridden (quit autosaves): the horse comes back on Continue
-		Program.Command("quit");
-		Play.Restart(run);
-		Play.Tap("Continue");
-		Program.Command("wait 3");
+		Play.Continue("worldjobs-mounts");
 		Assert.Equal(Scenes.zone2, Application.loadedLevelName);
 		RidableHorse back = (RidableHorse)UnityEngine.Object.FindObjectOfType(typeof(RidableHorse));
 		Assert.Equal("Horse", back.name);
