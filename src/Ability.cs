@@ -158,7 +158,7 @@ public class Ability
     /// </summary>
     public static int generateEffectPower(int skillLevel, Effect effect)
     {
-        return skillLevel * UnityEngine.Random.Range(effect.minPower, effect.maxPower);
+        return skillLevel * UnityEngine.Random.Range(effect.minPower, effect.maxPower + 1);
     }
 
     /// <summary>
@@ -202,7 +202,8 @@ public class Ability
                 if (effect.reapply)
                     chainSkill = skillLevel;
 
-                textFormatted = textFormatted.Replace("%CHAIN" + counter, string.Empty + chainAbility.getTextDesc(chainSkill));
+                if (chainAbility != null)
+                    textFormatted = textFormatted.Replace("%CHAIN" + counter, string.Empty + chainAbility.getTextDesc(chainSkill));
             }
             
             counter++;

@@ -186,7 +186,7 @@ public class AbilityTests
 		Slot(2);
 		Assert.True(Shows("Target is out of range."));
 		for (int i = 0; i < 3; i++) { EngineHost.Drag(55, 55, 40, 70, 10); Program.Run(0.5f); }
-		Random.seed = 3;	// the roll against 54% (Tamsin is level 5) succeeds
+		Random.seed = 2;	// the roll against 54% (Tamsin is level 5) succeeds
 		Slot(2);
 		Assert.True(Shows("You got a Health Potion"));
 		TapWorld("Sufok");

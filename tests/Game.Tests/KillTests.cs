@@ -90,6 +90,7 @@ public class KillTests
 
 		// its body: LOOT; the badge alone, then the gold, then the rest
 		WalkTo(b.transform.position, 4f);
+		Program.Command("wait 5");	// out of combat: no body is targeted in a fight
 		TapAt(b.transform.position);
 		TapIcon(184);
 		Assert.True(Shows("\"Take All\""));
