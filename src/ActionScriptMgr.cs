@@ -147,6 +147,7 @@ public class ActionScriptMgr {
 		{
 			// The first NPC in list order that matches becomes the target. The actor itself is not
 			// excluded.
+			if(actorNpc.isDead == true)return false;
 			foreach(ActorNPC npc in StateMgr.instance.npcListAll)
 			{
 				if(npc.getHealthPercentage() < si.script.eventData && npc.isDead == false && npc.getExternalTargetInfo().isPlayerControlled() == false)
