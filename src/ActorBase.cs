@@ -2766,6 +2766,6 @@ public class ActorBase : MonoBehaviour
 
     public static string getNewActorId()
     {
-        return (string.Empty + nextActorId);
+        return (string.Empty + nextActorId++);
     }
 }
