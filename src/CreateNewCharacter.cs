@@ -165,9 +165,9 @@ public class CreateNewCharacter : MonoBehaviour
         }
         else if (phase == TouchPhase.Moved || phase == TouchPhase.Stationary)
         {
-            // Move and stationary events go to the interface only for fingers that were not marked
+            // Move and stationary events go to the interface only for fingers that were marked
             // at touch start.
-            if (!uiTouchFlag[fingerId])
+            if (uiTouchFlag[fingerId])
             {
                 GuiMgr.instance.ProcessUITouchContinued(pos, posDelta);
                 return;
