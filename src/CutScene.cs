@@ -920,7 +920,8 @@ public abstract class CutScene : MonoBehaviour
             {
                 if (evt.updateContinuous()) UpdateContinousEvent(evt);
 
-                if (!evt.isComplete)
+                // Children with no continuous work finish on activation.
+                if (!evt.isComplete && (evt.updateContinuous() || evt.waitForContinue()))
                 {
                     b = false;
                 }
