@@ -105,9 +105,8 @@ public class CutSceneEncounter : CutScene {
             return;
 
         UnityEngine.Transform tSpawn = obj.transform;
-        // This points from the target to the spawn, so the spawn ends up facing away from the
-        // target, not toward it.
-        UnityEngine.Vector3 vTarget = tSpawn.position - t.position;
+        // This points from the spawn to the target, so the spawn ends up facing the target.
+        UnityEngine.Vector3 vTarget = t.position - tSpawn.position;
         // Flattened so the turn is about the vertical axis only; if both points share x and z, the
         // vector is zero.
         vTarget.y = 0;
