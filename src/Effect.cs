@@ -56,11 +56,11 @@ public class Effect
 
     /// <summary>
     /// Must run before getDesc, because both arrays are null until then. Only types 1 to 6 get
-    /// text, and type codes of 30 or more fall outside effectDesc.
+    /// text, and other type codes up to EFFECT_GRANT_KARMA give null.
     /// </summary>
     public static void initEffectDescriptions()
     {
-        effectDesc = new string[30];
+        effectDesc = new string[EFFECT_GRANT_KARMA + 1];
         effectDesc[EFFECT_INCREASE_ATTRIBUTE] = "Increase Att";
         effectDesc[EFFECT_DECREASE_ATTRIBUTE] = "Decrease Att";
         effectDesc[EFFECT_RESTORE_HEALTH] = "Restore Health";
