@@ -27,7 +27,7 @@ public class GUITestMap : MonoBehaviour
 		{
 			string filename = docPath + @"/Resources/newgame.txt";
 			
-			FileStream fileStr = new FileStream ( filename, FileMode.Open );
+			FileStream fileStr = File.Exists ( filename ) ? new FileStream ( filename, FileMode.Open ) : null;
 					
 			if ( fileStr != null )
 			{
@@ -47,6 +47,11 @@ public class GUITestMap : MonoBehaviour
 			while (!www.isDone)
 			{} // do nothing
 			
+			if (!string.IsNullOrEmpty(www.error))
+			{
+				print(www.error);
+				return;
+			}
 			//load to local filecache
 			string filename = docPath + @"/Resources/testmap.fbx";
 			FileStream fileStr = new FileStream ( filename, FileMode.Create );
@@ -63,6 +68,11 @@ public class GUITestMap : MonoBehaviour
 			while (!www.isDone)
 			{} // do nothing
 			
+			if (!string.IsNullOrEmpty(www.error))
+			{
+				print(www.error);
+				return;
+			}
 			//load to local filecache
 			filename = docPath + @"/Resources/testmap_all.png";
 			fileStr = new FileStream ( filename, FileMode.Create );
