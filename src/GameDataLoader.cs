@@ -203,17 +203,18 @@ public class GameDataLoader
 	public static string getItemMaterialName(string gender, string baseModelType, Item item)
 	{
 		// The material set is the icon id modulo 20, giving 0 to 19, but matSetNames has 15
-		// entries, so icon ids whose remainder is 15 to 19 throw. For example iconId 43 gives set
+		// entries, so icon ids whose remainder is 15 to 19 get an empty set name. For example iconId 43 gives set
 		// 3, "cobalt".
 		int matSetId = item.iconId % 20;
+		string matSetName = matSetId < matSetNames.Length ? matSetNames[matSetId] : "";
 
 		if (baseModelType.Contains("Mage") )
 		{
-			return "inventory/" + baseModelType + "/" + matSetNames[matSetId] + getTextureNameExt();
+			return "inventory/" + baseModelType + "/" + matSetName + getTextureNameExt();
 		}
 		else
 		{
-			return "inventory/" + gender + "/" + matSetNames[matSetId] + getTextureNameExt();
+			return "inventory/" + gender + "/" + matSetName + getTextureNameExt();
 		}
 
 
