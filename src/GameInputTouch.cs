@@ -30,6 +30,7 @@ public class GameInputTouch : MonoBehaviour
 
 	// holds how much we have automatically gone
 	protected float distAutoMove = 0f;
+	protected Vector3 lastAutoMovePos;
 	protected float acceleration = 0f;
 
 	protected bool mouseDown = false;
@@ -214,9 +215,11 @@ public class GameInputTouch : MonoBehaviour
 		// if distAutoMove > 0 then we have double tap moving
 		if (distAutoMove > 0)
 		{
-			// distAutoMove is not reduced here. Any positive value keeps the player at full speed
-			// until a stop, a joystick move or a cutscene clears it.
+			// distAutoMove is reduced by the distance covered since the last frame. The player walks at
+			// full speed until it runs out, or a stop, a joystick move or a cutscene clears it.
 			player.currentMoveSpeed = player.getCurrentAttWithPercentModifier(ActorBase.ATT_MAX_MOVE_SPEED);
+			distAutoMove -= Vector3.Distance(transform.position, lastAutoMovePos);
+			lastAutoMovePos = transform.position;
 		}
 
 		// check for non-touch mouse and keyboard controls
@@ -936,6 +939,7 @@ public class GameInputTouch : MonoBehaviour
 				
 				player.currentMoveSpeed = player.getCurrentAttWithPercentModifier(ActorBase.ATT_MAX_MOVE_SPEED);
 				this.distAutoMove = dist;
+				lastAutoMovePos = transform.position;
 			}
 			else
 			{

@@ -116,6 +116,18 @@ public class CombatTests
 		RectLL down = Hud.elemDescend.m_Rect;
 		Hold(down.left + 10, down.bottom + 10, down.left + 10, down.bottom + 10, 60);
 		Assert.Equal(y, p.transform.position.y, 0.1f);
+
+		// a double tap on the ground walks there and stops
+		RaycastHit hit;
+		Assert.True(Physics.Raycast(new Ray(p.transform.position + new Vector3(-13f, 5f, 4f), Vector3.down), out hit, 20f));
+		Face(hit.point);
+		Vector3 s = Camera.main.WorldToScreenPoint(hit.point);
+		Program.Command("tap " + (int)s.x + " " + (int)s.y + " 2");
+		Program.Run(4f);
+		Vector3 stop = p.transform.position;
+		Assert.InRange(Vector3.Distance(new Vector3(stop.x, hit.point.y, stop.z), hit.point), 0f, 1f);
+		Program.Run(1f);
+		Assert.Equal(stop, p.transform.position);
 	}
 
 	[Fact]
