@@ -237,6 +237,7 @@ public class GuiElement2D
 				}
 
 				m_SpriteHilight = spriteMgr.AddSprite2D(Vector2.zero, Vector2.zero, new Vector2(350f, 400f), new Vector2(150f, 50f));
+				forceClipToRect = true;
 				UpdateRect();
 				m_SpriteHilight.SetPosition2D(new Vector2(m_Rect.left,m_Rect.bottom),new Vector2(m_Rect.width,m_Rect.height));
 			}
