@@ -61,7 +61,7 @@ public class GuiElement2DAnimator
 			
 			// t runs from 0 to 1 as elapsedTime approaches totalTime. With totalTime 0.5 and
 			// elapsedTime 0.25, t is 0.5, and an alpha going from 0 to 1 is 0.5.
-			float t = elapsedTime/totalTime;
+			float t = totalTime > 0 ? elapsedTime/totalTime : 1f;
 			Vector2 curPos = Vector2.Lerp(startPos,endPos,t);
 			float curAlpha = startAlpha + t*(endAlpha-startAlpha);
 			
