@@ -162,6 +162,7 @@ public partial class GuiMgr : MonoBehaviour
 		SCREEN_CENTER  = new Vector2(SCREEN_WIDTH / 2f, SCREEN_HEIGHT / 2f);
 		SCREEN_CENTER_TOP = new Vector2(SCREEN_WIDTH / 2f, SCREEN_HEIGHT / 1.25f);
 		SCREEN_CENTER_BOTTOM = new Vector2(SCREEN_WIDTH / 2f, SCREEN_HEIGHT / 4f);
+		SCREEN_CENTER_TOP_LEFT = new Vector2(SCREEN_WIDTH / 3f, SCREEN_HEIGHT / 1.25f);
 		SCREEN_UL  = new Vector2(0, SCREEN_HEIGHT);
 		
 		if (guiMode == GUI_MODE_800X480) {
@@ -226,7 +227,7 @@ public partial class GuiMgr : MonoBehaviour
 	    } else if (rectType == RECT_CENTER_LEFT) {
 	        r = new RectLL(0, SCREEN_HEIGHT / 2f - getPixelSpacing(160f), getPixelSpacing(480f), getPixelSpacing(320f));
 	    } else if (rectType == RECT_LOWER_LEFT) {
-	        r = new RectLL(0, getPixelSpacing(320f), getPixelSpacing(480f), getPixelSpacing(320f));
+	        r = new RectLL(0, 0, getPixelSpacing(480f), getPixelSpacing(320f));
 	    } else if (rectType == RECT_CENTER_STANDARD) {
 	        Vector2 size = getPixelSpacing(new Vector2(480, 320));
 	        Vector2 pos = getCenteredRectPos(size);
