@@ -795,7 +795,7 @@ public class GuiOverlayInventoryNew : GuiHandler
                 guiGame.guiMessageTabView.ShowMessage("You sold " + item.name);
             }
         }
-        else if (modalAction == "Put")
+        else if (modalAction == "Put" && guiMgr.guiConfirm.result == GuiDialogConfirm.RESULT_OK)
         {
             int slot = selectedSlot.m_UserDataInt;
             ItemInstance item = inv.slot[slot].itemInstance;

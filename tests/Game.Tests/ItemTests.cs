@@ -102,6 +102,10 @@ public class ItemTests
 		Cmd("tap 73 295");	// Equip tab: put one arrow in
 		Cmd("tap 299 190");
 		Play.Tap("Put");
+		Play.Tap("Cancel");	// nothing goes in
+		Assert.Equal(60, Count("I16_wooden_arrow"));
+		Cmd("tap 299 190");
+		Play.Tap("Put");
 		Play.Tap("OK");
 		Assert.True(Shows("You put an item in this container."));
 		Assert.Equal(59, Count("I16_wooden_arrow"));
