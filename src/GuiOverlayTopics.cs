@@ -552,6 +552,7 @@ public class GuiOverlayTopics : GuiHandler {
 		else if (status == QuestMgr.QUEST_STATUS_IN_PROGRESS || !canNpcEndQuest(quest)) {
 			totalLines += 6;
 			elemQuestButton.SetText( "*Quest Accepted*" );
+			elemQuestButton.SetData(null);
 			elemQuestButton.SetPosition2D( 200, yPos - totalLines * TOPIC_TEXT_HEIGHT );
 			elemQuestButton.Show();
 		}
