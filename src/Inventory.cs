@@ -249,9 +249,8 @@ public class Inventory {
 	}
 
 	public void setItemAtSlot(ItemInstance itemInstance, int slotId, bool applyEffects) {
-		// The previous occupant is unequipped for any slot with an owner, not just equipment
-		// slots.
-		if(!slot[slotId].isEmpty && actorBase != null) {
+		// The previous occupant is unequipped only for equipment slots with an owner.
+		if(!slot[slotId].isEmpty && actorBase != null && isEquipSlot(slotId)) {
 			actorBase.onUnequipItemInstance(slot[slotId].itemInstance);
 		}
 		slot[slotId].itemInstance = itemInstance;
@@ -281,9 +280,9 @@ public class Inventory {
 
 	public bool hasItems() {
 		for(int i=0; i<INVENTORY_SIZE; i++) {
-			if(!slot[i].isEmpty) return false;
+			if(!slot[i].isEmpty) return true;
 		}
-		return true;
+		return false;
 	}
 
 	public int getTotalItemSlotCount() {
@@ -418,7 +417,7 @@ public class Inventory {
 		if(slotId < 0) return false;
 		
 		ItemInstance itemInstance = slot[slotId].popItemInstanceInternal();
-		if(isEquipSlot(slotId)) {
+		if(slot[slotId].quantity < 1 && isEquipSlot(slotId)) {
 			actorBase.onUnequipItemInstance(itemInstance);
 			actorBase.onEquippedSlotChange(slotId);
 		}
