@@ -169,8 +169,10 @@ public class ParticleSystemMgr : MonoBehaviour {
 			goMount = srcInfo.actor.modelMgr.getMountPoint (ability.psAttackMount);
 			goTargetMount = targetInfo.actor.modelMgr.getMountPoint (ModelMgr.MOUNT_MESH_CENTER);
 		}
-		// Unlike the overload above, this logs the mount name without checking it for null first.
-		print ("configure ps for sourceObject mount: " + goMount.name);
+		// Like the overload above, this logs the mount name only when the mount exists.
+		if (goMount != null) {
+			print ("configure ps for sourceObject mount: " + goMount.name);
+		}
 		GameObject goPS = createParticleSystem (ability.psAttack, goMount);
 		if (goPS != null) {
 			print ("created ps: " + goPS.name);
@@ -205,7 +207,9 @@ public class ParticleSystemMgr : MonoBehaviour {
 			goMount = srcInfo.actor.modelMgr.getMountPoint (ability.psAttackMount2);
 			goTargetMount = targetInfo.actor.modelMgr.getMountPoint (ModelMgr.MOUNT_MESH_CENTER);
 		}
-		print ("configure ps2 for sourceObject mount: " + goMount.name);
+		if (goMount != null) {
+			print ("configure ps2 for sourceObject mount: " + goMount.name);
+		}
 		GameObject goPS = createParticleSystem (ability.psAttack2, goMount);
 		if (goPS != null) {
 			print ("created ps: " + goPS.name);
