@@ -638,13 +638,23 @@ public class QuadNode {
         }
 
         ArrayList myList = (ArrayList)htTemp[name];
-        // A full leaf splits, then the new mesh is retried and lands in one of the new children.
-        if (myList.Count >= meshesPerNode) {
+        // A full leaf splits, unless every mesh in it shares the new mesh's position; then the new
+        // mesh is retried and lands in one of the new children.
+        if (myList.Count >= meshesPerNode && hasOtherPosition(myList, m.pos)) {
             split(meshesPerNode, htTemp);        
             prepareStructure(meshesPerNode, htTemp, m);
         } else {
             myList.Add(m);
         }
+    }
+
+    private static bool hasOtherPosition(ArrayList list, Vector3 pos) {
+        foreach (MeshInstance other in list) {
+            if (other.pos != pos) {
+                return true;
+            }
+        }
+        return false;
     }
 
     // Build actual mesh data, no more Mesh instances around
