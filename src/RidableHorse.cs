@@ -403,7 +403,7 @@ public class RidableHorse : Activatable
 				// The rider, not the horse, moves along the track, and the horse follows as its
 				// child. Rotation eases toward the node's rotation by deltaTime each frame, not by
 				// percent.
-				rider.myTransform.position = Vector3.Slerp( nodeStartPos, nodeEndPos, percent );
+				rider.myTransform.position = Vector3.Lerp( nodeStartPos, nodeEndPos, percent );
 				rider.myTransform.rotation = Quaternion.Slerp( rider.myTransform.rotation, nodeEndRot, Time.deltaTime );
 			
 				// Exact equality holds because percent was clamped to 1 above.
