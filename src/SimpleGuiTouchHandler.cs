@@ -54,7 +54,9 @@ public class SimpleGuiTouchHandler
 		}
 		else if ((phase == TouchPhase.Moved) || (phase == TouchPhase.Stationary)) {
 			// continue the ui processing for the life of the touch
-			GuiMgr.instance.ProcessUITouchContinued(pos, posDelta);
+			if (uiTouchFlag[fingerId] == true) {
+				GuiMgr.instance.ProcessUITouchContinued(pos, posDelta);
+			}
 		}
 		else if ((phase == TouchPhase.Ended) || (phase == TouchPhase.Canceled)) {
 			// continue the ui processing for the life of the touch
