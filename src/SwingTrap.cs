@@ -58,6 +58,10 @@ public class SwingTrap : MonoBehaviour
 
 	public void PreSaveGame()
 	{
+		if (persister == null)
+		{
+			return;
+		}
 		if (isUpSwing)
 		{
 			persister.userDataInt1 = 1;
