@@ -256,10 +256,13 @@ public class WildAnimalAmbient : MonoBehaviour {
 	
 	private void generateGroundPath(int numPoints, float range, float minWait, float maxWait) {
 		Vector3 lastPointPos = homePos;
-		// Each point is within range of the previous one, so the path can drift up to
-		// numPoints*range from home; the leash then pulls it back.
+		// Each point is within range of the previous one; a point farther than range from
+		// home is replaced by home, so every point stays inside the leash.
 		for(int i = 0; i < numPoints; i++) {
 			PathPoint p = getNextGroundPoint(lastPointPos, range);
+			if(Vector3.Distance(p.pos, homePos) > range) {
+				p = new PathPoint(homePos);
+			}
 			// Float Range, so waits fall between minWait and maxWait in seconds.
 			p.waitTime = Random.Range(minWait, maxWait);
 			pathPointMgr.addPathPoint(p);
