@@ -90,8 +90,8 @@ public class ZoneMusicMgr : MonoBehaviour {
 			return;
 		}
 		// updateMusic calls this every tick. This return stops the clip from restarting while it
-		// plays.
-		if(nextClip == musicClip && audioSrc.isPlaying)
+		// plays or while a switch to it is already scheduled.
+		if(nextClip == musicClip && (audioSrc.isPlaying || IsInvoking()))
 		{
 			return;
 		}
