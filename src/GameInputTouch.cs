@@ -28,7 +28,7 @@ public class GameInputTouch : MonoBehaviour
 	// the navbar from overriding the turn speed
 	protected bool turnSpeedUpdated = false;
 
-	// holds how much we have automatically gone
+	// holds how far the double tap walk has left to go, and where the player stood last frame
 	protected float distAutoMove = 0f;
 	protected Vector3 lastAutoMovePos;
 	protected float acceleration = 0f;
