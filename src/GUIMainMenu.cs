@@ -10,7 +10,7 @@ public class GUIMainMenu : MonoBehaviour
     private Transform tCam;
 	private int state = 0;
 	public static string gameId = "[GAME_ID]";
-	private static string baseUrl = "http://game-store.example/store";
+	private static string baseUrl = "https://game-store.example/store";
     private string confirmMode = "";
 
 	public InputHandler inputHandler;

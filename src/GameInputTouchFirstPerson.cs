@@ -14,9 +14,9 @@ public class GameInputTouchFirstPerson : GameInputTouch {
 	Vector3 angles;
 
 	protected override void init() {
+		offsetTarget = new Vector3(0, 1.7f, 0);
 		notifyNewCameraTarget(cameraSmooth.target);
 		minDotTurn = 0.25f;
-		offsetTarget = new Vector3(0, 1.7f, 0);
 	}
 
 	/// <summary>

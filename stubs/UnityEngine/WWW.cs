@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's WWW and WWWForm: real HTTP through HttpClient in the background. URL host names
-// are mapped to local addresses by the env var UNITY_WWW_HOSTS ("host=127.0.0.1:PORT,..."); any other host that is
+// are mapped to local addresses by the env var UNITY_WWW_HOSTS ("host=127.0.0.1:PORT,...", reached over plain HTTP on
+// this machine, for http and https URLs alike); any other host that is
 // not localhost/127.0.0.1 fails with "host not reachable" without a network call. While a request is under way,
 // each frame waits for it in real time (up to the frame's duration), and quitting lets the requests under
 // way finish, up to their timeout (EngineHost.Quit). Plain stand-in, no drawing.

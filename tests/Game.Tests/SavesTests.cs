@@ -197,6 +197,7 @@ public class SavesTests : System.IDisposable
 		Play.Tap("Continue");
 		Program.Run(1f);
 		Assert.NotNull(StateMgr.instance.player.GetComponent(typeof(GameInputTouchFirstPerson)));
+		Assert.Equal(1.7f, GameObject.Find("CameraTarget").transform.localPosition.y, 3);	// at eye height
 	}
 
 	// A wait, as a player's input file would have, then the server's answer is on the screen.
@@ -256,6 +257,7 @@ public class SavesTests : System.IDisposable
 			Program.Command("type rowan@mail.example");
 			Play.Tap("Register");
 			Answered("\"Registration Submitted.\"");
+			Assert.Contains("register url: https://game-store.example/store?", log.ToString());	// email and pin go encrypted
 			string pin = File.ReadAllText(Path.Combine(store, "mail.txt")).Trim().Split(' ').Last();
 
 			// the autosave goes up; in a run folder without saves, the download brings it back after the size check
